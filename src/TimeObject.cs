@@ -1,0 +1,49 @@
+using UnityEngine;
+
+namespace Clock
+{
+    [AddComponentMenu("Scripts/Object/Time Object")]
+    [RequireComponent(typeof(SceneObject))]
+    public class TimeObject : MonoBehaviour
+    {
+        void Start()
+        {
+            var sceneObj = GetComponent<SceneObject>();
+            //gray mode
+            if (Helper.FindGlobalFsmInt("Time Recover", 0) == 0)
+            {
+                foreach (var sceneObj2 in GetComponentsInChildren<SceneObject>())
+                {
+                    sceneObj2.InstantChangeGrayIntensityTo(1);
+                }
+            }
+            //recover mode
+            else
+            {
+                foreach (var sceneObj2 in GetComponentsInChildren<SceneObject>())
+                {
+                    sceneObj2.InstantChangeGrayIntensityTo(0);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads FSM bool "CanPlay" on this object, defaulting to false.
+        /// </summary>
+        public bool canPlay
+        {
+            get
+            {
+                return Helper.FindFsmBool(gameObject, "CanPlay", false);
+            }
+        }
+
+        public bool canRewind
+        {
+            get
+            {
+                return Helper.FindFsmBool(gameObject, "CanRewind", false);
+            }
+        }
+    }
+}
