@@ -159,7 +159,7 @@ public static class Helper {
 	}
 
 	// 查找 FSM 中的 Action
-	public static ActionType FindActionInState<ActionType> (GameObject gameObject, string fsmName, string stateName, string actionName = null) where ActionType : FsmStateAction {
+	public static ActionType FindActionInState<ActionType> (this GameObject gameObject, string fsmName, string stateName, string actionName = null) where ActionType : FsmStateAction {
 		ActionType action = null;
 
 		// 寻找 FSM

@@ -64,6 +64,12 @@ namespace Clock
 				string leftXString = GameInfo.currentData.GetExtraData(Application.loadedLevelName + ":LeftX");
 
 				string rightXString = GameInfo.currentData.GetExtraData(Application.loadedLevelName + ":RightX");
+
+				if (!string.IsNullOrEmpty(leftXString) && !string.IsNullOrEmpty(rightXString))
+				{
+					this.leftX = float.Parse(leftXString);
+					this.rightX = float.Parse(rightXString);
+				}
 			}
 		}
 		

@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using Clock;
 using HutongGames.PlayMaker;
+using TooltipAttribute = HutongGames.PlayMaker.TooltipAttribute;
 
 
 
