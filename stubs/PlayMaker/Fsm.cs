@@ -11,6 +11,7 @@ namespace HutongGames.PlayMaker
         int entries; // counts state entries, so a pass sees when an event has left its state
         bool finishedSent;
         bool awake;
+        bool exiting; // an event sent while a state is being left is dropped
 
         public Fsm(PlayMakerFSM owner)
         {
@@ -109,7 +110,7 @@ namespace HutongGames.PlayMaker
         // Takes the active state's transition for the event at once; an event without one is ignored.
         public void Event(string eventName)
         {
-            if (ActiveState == null || eventName == null)
+            if (ActiveState == null || eventName == null || exiting)
                 return;
             string to = ActiveState.GetTransition(eventName);
             if (to == null)
@@ -154,11 +155,13 @@ namespace HutongGames.PlayMaker
         {
             if (ActiveState != null)
             {
+                exiting = true;
                 foreach (FsmStateAction a in ActiveState.Actions)
                 {
                     if (a.Enabled)
                         a.OnExit();
                 }
+                exiting = false;
             }
             entries++;
             int entry = entries;

@@ -85,6 +85,8 @@ namespace HutongGames.PlayMaker
             NamedVariable found = variables.Find(v.Name, type) ?? FsmVariables.GlobalVariables.Find(v.Name, type);
             if (found == null)
                 Debug.LogWarning("No " + type.Name + " variable named " + v.Name);
+            else
+                found.UseVariable = true; // the field still reads as a variable reference
             return found ?? v;
         }
     }

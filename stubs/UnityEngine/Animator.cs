@@ -104,7 +104,7 @@ namespace UnityEngine
         public static int StringToHash(string name)
         {
             uint h = 2166136261;
-            foreach (char c in name)
+            foreach (char c in name ?? "")
                 h = (h ^ c) * 16777619;
             return (int)h;
         }

@@ -57,6 +57,44 @@ namespace UnityEngine
             return Overlaps(collider2, collider1.WorldCenter, collider1.WorldHalf, collider1.WorldRadius);
         }
 
+        // Host part of Rigidbody2D's motion: how far, up to distance, the solid colliders own can move
+        // along direction before coming within gap of another object's solid collider.
+        internal static float Sweep(Collider2D[] own, Vector2 direction, float distance, float gap)
+        {
+            foreach (Collider2D a in own)
+            {
+                if (a.isTrigger || !Live(a))
+                    continue;
+                foreach (RaycastHit2D hit in Cast(a.WorldCenter, a.WorldHalf, a.WorldRadius, direction, distance + gap, -1))
+                {
+                    if (!hit.collider.isTrigger && hit.collider.gameObject != a.gameObject && !GetIgnoreLayerCollision(a.gameObject.layer, hit.collider.gameObject.layer))
+                    {
+                        distance = Math.Max(0f, Math.Min(distance, hit.distance - gap));
+                        break;
+                    }
+                }
+            }
+            return distance;
+        }
+
+        // Host part of Rigidbody2D's contact messages: where solid collider a comes within 0.01 (the
+        // contact offset) of solid collider b (layers not ignored); the normal points from b to a,
+        // the point lies on b.
+        internal static bool Contact(Collider2D a, Collider2D b, out ContactPoint2D contact)
+        {
+            contact = new ContactPoint2D();
+            if (!Live(a) || !Live(b) || a.isTrigger || b.isTrigger || !Overlaps(b, a.WorldCenter, a.WorldHalf, a.WorldRadius + 0.01f) || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer))
+                return false;
+            Vector2 c = a.WorldCenter, k = b.WorldCenter, h = a.WorldHalf + b.WorldHalf, bh = b.WorldHalf;
+            Vector2 n = c - new Vector2(Mathf.Clamp(c.x, k.x - h.x, k.x + h.x), Mathf.Clamp(c.y, k.y - h.y, k.y + h.y));
+            if (n.sqrMagnitude == 0f)
+                n = h.x - Math.Abs(c.x - k.x) < h.y - Math.Abs(c.y - k.y) ? new Vector2(Mathf.Sign(c.x - k.x), 0f) : new Vector2(0f, Mathf.Sign(c.y - k.y));
+            contact.normal = n.normalized;
+            contact.point = new Vector2(Mathf.Clamp(c.x, k.x - bh.x, k.x + bh.x), Mathf.Clamp(c.y, k.y - bh.y, k.y + bh.y)) + contact.normal * b.WorldRadius;
+            contact.otherCollider = a;
+            return true;
+        }
+
         public static Collider2D[] OverlapPointAll(Vector2 point)
         {
             return OverlapAll(point, new Vector2(0f, 0f), 0f);
