@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine's Animator, AnimatorStateInfo and AnimatorClipInfo, with AnimatorState as
 // the host's way to define the controller's states (in Unity the editor builds them).
 // Per layer: a current state and, during a cross-fade, a next one; normalized time advances each
-// frame by dt * speed * speed parameter / clip length; StateMachineBehaviours get their callbacks.
+// frame by dt * speed * |speed parameter| / clip length; StateMachineBehaviours get their callbacks.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -253,7 +253,9 @@ namespace UnityEngine
             if (slot == null || slot.state.clip == null || slot.state.clip.length <= 0f)
                 return;
             float mul = slot.state.speedParameter != null ? GetFloat(slot.state.speedParameter) : 1f;
-            slot.time += dt * speed * mul / slot.state.clip.length;
+            // A negative speed parameter plays the clip backward: normalized time still counts up and
+            // the clip is at 1 - normalizedTime, as the motion and phase actions read it.
+            slot.time += dt * speed * Math.Abs(mul) / slot.state.clip.length;
         }
 
         void Notify(Slot slot, int layer)

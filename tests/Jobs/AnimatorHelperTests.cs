@@ -61,18 +61,12 @@ namespace Clock.Tests.Jobs
         [Fact]
         public void WaitAnimatorStateChecksWithAndWithoutEquality()
         {
-            Assert.True(Check(Kind.Between, true, 0.2f));
-            Assert.False(Check(Kind.Between, false, 0.2f));
-            Assert.False(Check(Kind.Between, true, 0.9f));
-            Assert.True(Check(Kind.OutOf, true, 0.2f));
-            Assert.False(Check(Kind.OutOf, false, 0.2f));
-            Assert.True(Check(Kind.OutOf, true, 0.9f));
-            Assert.True(Check(Kind.GreaterThan, true, 0.5f));
-            Assert.False(Check(Kind.GreaterThan, false, 0.5f));
-            Assert.True(Check(Kind.GreaterThan, true, 0.9f));
-            Assert.True(Check(Kind.LesserThan, true, 0.5f));
-            Assert.False(Check(Kind.LesserThan, false, 0.5f));
-            Assert.False(Check(Kind.LesserThan, true, 0.9f));
+            foreach (var (kind, equal, time, pass) in new[] {
+                (Kind.Between, true, 0.2f, true), (Kind.Between, false, 0.2f, false), (Kind.Between, true, 0.9f, false),
+                (Kind.OutOf, true, 0.2f, true), (Kind.OutOf, false, 0.2f, false), (Kind.OutOf, true, 0.9f, true),
+                (Kind.GreaterThan, true, 0.5f, true), (Kind.GreaterThan, false, 0.5f, false), (Kind.GreaterThan, true, 0.9f, true),
+                (Kind.LesserThan, true, 0.5f, true), (Kind.LesserThan, false, 0.5f, false), (Kind.LesserThan, true, 0.9f, false) })
+                Assert.True(pass == Check(kind, equal, time), kind + " " + equal + " " + time);
             Assert.False(Check(Kind.OutOf, true, 0.9f, "Attack"));   // another state never passes
         }
 

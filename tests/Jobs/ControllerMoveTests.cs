@@ -181,6 +181,7 @@ namespace Clock.Tests.Jobs
             fsm.SetState("Move");
             Step(4);
             Assert.Equal(0.3f, c.transform.position.x, 4);
+            move.isInSeconds = false;
             Time.timeScale = 0;
             Step(4);
             Assert.Equal(0.3f, c.transform.position.x, 4);

@@ -6,7 +6,7 @@ namespace Clock.Tests.Jobs
     public class CounterDialTests : SceneTest
     {
         // The counter effect prefab the inspector gives: kept under an inactive holder, as a template.
-        static GameObject EffectPrefab()
+        internal static GameObject EffectPrefab()
         {
             var holder = new GameObject("Prefabs");
             holder.SetActive(false);

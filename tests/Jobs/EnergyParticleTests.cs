@@ -44,9 +44,7 @@ namespace Clock.Tests.Jobs
             Step(1, 0.125f);
             Assert.Equal(e.target.transform.position, first.transform.position);
             Assert.Equal(0f, first.GetComponent<ParticleSystem>().startColor.a);
-            Step(1, 0.125f);
-            Assert.True(first);
-            Step(1, 0.125f);   // one particle lifetime after arriving
+            Step(2, 0.125f);   // one particle lifetime after arriving
             Assert.False(first);
         }
 

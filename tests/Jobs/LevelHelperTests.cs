@@ -125,8 +125,7 @@ namespace Clock.Tests.Jobs
             Assert.Same(manager, SceneManager.instance);
             var settingsObject = new GameObject("Settings");
             Assert.Equal(0.1f, SceneSettings.DepthStep);
-            var settings = settingsObject.GetComponent<SceneSettings>();
-            settings.depthStep = 0.25f;
+            settingsObject.GetComponent<SceneSettings>().depthStep = 0.25f;
             Assert.Equal(0.25f, SceneSettings.DepthStep);
             Object.DestroyImmediate(settingsObject);
             Assert.Equal(0.1f, SceneSettings.DepthStep);
@@ -134,7 +133,7 @@ namespace Clock.Tests.Jobs
         }
 
         [Fact]
-        public void HelperFindsFsmValuesActionsAndObjects()
+        public void HelperFindsFsmValuesActionsAndObjectsAndComputes()
         {
             var go = new GameObject("Npc");
             var fsm = go.AddComponent<PlayMakerFSM>();
@@ -156,11 +155,6 @@ namespace Clock.Tests.Jobs
             rock.gameObject.SetActive(false);
             Assert.Empty(Helper.FindObjectsOfType<SceneObject>());
             Assert.Same(rock, Assert.Single(Helper.FindObjectsOfType<SceneObject>(true)));
-        }
-
-        [Fact]
-        public void HelperComputesAndReportsModes()
-        {
             var curve = new Vector3[] { Vector3.zero, new Vector3(2, 0, 0), new Vector3(2, 2, 0) };
             Assert.Equal(new Vector3(1.5f, 0.5f, 0), Helper.GetBezierPoint(curve, 0.5f));
             Assert.Equal(curve[2], Helper.GetBezierPoint(curve, 3));

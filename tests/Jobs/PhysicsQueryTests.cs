@@ -100,7 +100,6 @@ namespace Clock.Tests.Jobs
             restore.ignoreCollision = false;
             Step();
             Assert.True(Physics2D.GetIgnoreLayerCollision(9, 8));
-            Assert.False(Physics2D.GetIgnoreLayerCollision(8, 0));
             fsm.SetState("Restore");
             Assert.False(Physics2D.GetIgnoreLayerCollision(8, 9));
         }

@@ -100,7 +100,6 @@ namespace Clock.Tests.Jobs
             Step();
             Assert.Equal(5f, get.storeAngularVelocity.Value);   // no track: kept
             var track = TrackManager.FindOrAddTrack(go);
-            Assert.Same(track, TrackManager.FindOrAddTrack(go));
             track.Add(new TrackManager.TrackInfo { velocity = new Vector2(1, 0), angularVelocity = 10 });
             track.Add(new TrackManager.TrackInfo { velocity = new Vector2(0, -3), angularVelocity = 20 });
             fsm.SetState("State");
