@@ -20,6 +20,22 @@ namespace Clock.Tests
                 EngineLoop.Step(dt);
         }
 
+        /// <summary>A solid box collider of size (w, h) centred at (x, y).</summary>
+        internal static GameObject Box(float x, float y, float w, float h)
+        {
+            var go = new GameObject("Box");
+            go.transform.position = new Vector3(x, y, 0);
+            go.AddComponent<BoxCollider2D>().size = new Vector2(w, h);
+            return go;
+        }
+
+        internal static GameObject Child(GameObject parent, string name)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            return go;
+        }
+
         /// <summary>A GameObject with a PlayMakerFSM whose one state holds the action.</summary>
         protected static T AddActionFsm<T>(GameObject go, out PlayMakerFSM fsm, string state = "State") where T : FsmStateAction, new()
         {

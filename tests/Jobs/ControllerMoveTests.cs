@@ -7,14 +7,6 @@ namespace Clock.Tests.Jobs
 {
     public class ControllerMoveTests : SceneTest
     {
-        internal static GameObject Box(float x, float y, float w, float h)
-        {
-            var go = new GameObject("Box");
-            go.transform.position = new Vector3(x, y, 0);
-            go.AddComponent<BoxCollider2D>().size = new Vector2(w, h);
-            return go;
-        }
-
         // A 1x1 player over a ground whose top is y 0 (resting y: 0.5 + skin 0.05).
         internal static CharacterController2DNew Player(float x, float y)
         {

@@ -6,13 +6,6 @@ namespace Clock.Tests.Jobs
 {
     public class HudTests : SceneTest
     {
-        static GameObject Child(GameObject parent, string name)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go;
-        }
-
         static Sprite NewSprite()
         {
             return Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);

@@ -28,21 +28,11 @@ namespace Clock.Tests.Jobs
             return c;
         }
 
-        static GameObject Box(Vector2 at, Vector2 size, bool trigger = false)
-        {
-            var go = new GameObject("Box");
-            go.transform.position = at;
-            var b = go.AddComponent<BoxCollider2D>();
-            b.size = size;
-            b.isTrigger = trigger;
-            return go;
-        }
-
         [Fact]
         public void SimpleMoveFallsLandsWalksAndStopsAtAWall()
         {
-            Box(new Vector2(0, -1), new Vector2(20, 1));
-            Box(new Vector2(4, 1), new Vector2(1, 4));
+            Box(0, -1, 20, 1);
+            Box(4, 1, 1, 4);
             var c = Player(new Vector2(0, 2));
             var move = AddActionFsm<Controller2dSimpleMove>(c.gameObject, out PlayMakerFSM fsm);
             move.speed = 2f;
@@ -98,7 +88,7 @@ namespace Clock.Tests.Jobs
         [Fact]
         public void JumpLeavesTheGroundAndGravityBringsItBack()
         {
-            Box(new Vector2(0, -1), new Vector2(20, 1));
+            Box(0, -1, 20, 1);
             var c = Player(new Vector2(0, 0.51f));
             c.gameObject.AddComponent<PlayMakerFSM>().AddState("Idle");
             var jump = c.GetComponent<PlayMakerFSM>().AddState("Jump").AddAction<Controller2dMove>();
@@ -117,7 +107,7 @@ namespace Clock.Tests.Jobs
         [Fact]
         public void LayerActionsChooseWhichContactsAndGroundCount()
         {
-            Box(new Vector2(0, -1), new Vector2(20, 1));
+            Box(0, -1, 20, 1);
             var c = Player(new Vector2(0, 0.51f));
             var ground = AddActionFsm<Controller2dCheckGround>(c.gameObject, out PlayMakerFSM fsm);
             ground.layerMasks = new FsmString[] { "NPC", "Unknown" };
@@ -155,7 +145,8 @@ namespace Clock.Tests.Jobs
         public void EdgesAndTriggerCoverFollowTheShape()
         {
             var c = Player(new Vector2(3, 1));
-            var trigger = Box(new Vector2(3, 0), new Vector2(2, 2.2f), true);
+            var trigger = Box(3, 0, 2, 2.2f);
+            trigger.GetComponent<BoxCollider2D>().isTrigger = true;
             var edge = AddActionFsm<Controller2dGetEdge>(c.gameObject, out PlayMakerFSM fsm);
             var inTrigger = fsm.Fsm.GetState("State").AddAction<Controller2dIsInTrigger>();
             inTrigger.targetTrigger = trigger;
@@ -178,7 +169,7 @@ namespace Clock.Tests.Jobs
         [Fact]
         public void CheckFallenSendsTheEventOnceBelowTheLastStablePosition()
         {
-            Box(new Vector2(-4.5f, -1), new Vector2(10, 1));
+            Box(-4.5f, -1, 10, 1);
             var c = Player(new Vector2(0, 0.51f));
             var walk = AddActionFsm<Controller2dSimpleMove>(c.gameObject, out PlayMakerFSM fsm);
             walk.speed = 2f;

@@ -30,13 +30,6 @@ namespace Clock.Tests.Jobs
             return fsm.ActiveStateName == "Done";
         }
 
-        static GameObject Child(GameObject parent, string name)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go;
-        }
-
         [Fact]
         public void SaveFileThenChangesAreLoadedBack()
         {
