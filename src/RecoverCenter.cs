@@ -273,9 +273,8 @@ namespace Clock
 				case (Type.Circle):
 					float distance = Vector2.Distance(position, this.transform.position);
 
-					// The circle case always measures against the left bound, unlike the drawing
-					// and Update, which use the farther bound.
-					float compareDistance = Vector2.Distance(this.left, this.transform.position);
+					// Measured against the farther bound, as the drawing and Update do.
+					float compareDistance = Mathf.Max(Vector2.Distance(this.left, this.transform.position), Vector2.Distance(this.right, this.transform.position));
 
 					if (distance < compareDistance)
 						result = 1;

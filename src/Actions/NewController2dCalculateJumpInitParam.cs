@@ -83,8 +83,7 @@ namespace Clock.Actions
 			calMotion.x = Mathf.Sign(calMotion.x)*Mathf.Min(Mathf.Abs(calMotion.x), Mathf.Abs(maxMoveSpeed.Value));
 
 			motion.Value = calMotion;
-			// The fallingT value is stored into risingTime.
-			risingTime.Value = fallingT;
+			risingTime.Value = risingT;
 
 			Finish();
 		}

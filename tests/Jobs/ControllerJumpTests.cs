@@ -38,7 +38,7 @@ namespace Clock.Tests.Jobs
             Assert.Equal("Air", fsm.ActiveStateName);
             Assert.Equal(2f, motion.Value.x);
             Assert.Equal(g * (d - f), motion.Value.y, 3);
-            Assert.Equal(f, init.risingTime.Value, 3);
+            Assert.Equal(d - f, init.risingTime.Value, 3);
             Assert.Equal(1f, rise.horiAnimParam.Value);
             Assert.Equal(motion.Value.y, rise.vertAnimParam.Value);
             float top = 0;

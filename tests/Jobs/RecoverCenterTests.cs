@@ -80,7 +80,7 @@ namespace Clock.Tests.Jobs
         }
 
         [Fact]
-        public void CircleWindowUsesTheFartherBoundOnScreenAndTheLeftBoundForValues()
+        public void CircleWindowAndValuesUseTheFartherBound()
         {
             var center = Build(RecoverCenter.Type.Circle);
             center.transform.position = new Vector3(-1, 0, 0);
@@ -95,9 +95,9 @@ namespace Clock.Tests.Jobs
             Assert.False(inMask.useHorizontalGrayscale);
             Assert.Equal((Vx(1.5f) - Vx(-1)) / (Vx(2) - Vx(-2)), inMask.grayscaleRadius, 4);
 
-            Assert.Equal(1f, center.GetRecoverValue(new Vector3(-1, 1.4f, 0)));
-            Assert.Equal(0.5f, center.GetRecoverValue(new Vector3(-1, 2f, 0)), 4);
-            Assert.Equal(0f, center.GetRecoverValue(new Vector3(2f, 0, 0)));
+            Assert.Equal(1f, center.GetRecoverValue(new Vector3(-1, 2.4f, 0)));
+            Assert.Equal(0.5f, center.GetRecoverValue(new Vector3(2f, 0, 0)), 4);
+            Assert.Equal(0f, center.GetRecoverValue(new Vector3(-1, 3.6f, 0)));
         }
 
         [Fact]
