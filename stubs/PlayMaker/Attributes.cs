@@ -20,15 +20,13 @@ namespace HutongGames.PlayMaker
 
     public class ActionCategoryAttribute : Attribute
     {
-        public ActionCategoryAttribute(string category) { Category = category; }
-        public ActionCategoryAttribute(ActionCategory category) { Category = category.ToString(); }
-        public string Category { get; private set; }
+        public ActionCategoryAttribute(string category) { }
+        public ActionCategoryAttribute(ActionCategory category) { }
     }
 
     public class TooltipAttribute : Attribute
     {
-        public TooltipAttribute(string text) { Text = text; }
-        public string Text { get; private set; }
+        public TooltipAttribute(string text) { }
     }
 
     public class UIHintAttribute : Attribute
@@ -43,40 +41,26 @@ namespace HutongGames.PlayMaker
 
     public class CheckForComponentAttribute : Attribute
     {
-        public CheckForComponentAttribute(params Type[] types) { Types = types; }
-        public Type[] Types { get; private set; }
+        public CheckForComponentAttribute(params Type[] types) { }
     }
 
     public class HasFloatSliderAttribute : Attribute
     {
-        public HasFloatSliderAttribute(float min, float max) { Min = min; Max = max; }
-        public float Min { get; private set; }
-        public float Max { get; private set; }
+        public HasFloatSliderAttribute(float min, float max) { }
     }
 
     public class ActionSectionAttribute : Attribute
     {
-        public ActionSectionAttribute(string section) { Section = section; }
-        public string Section { get; private set; }
+        public ActionSectionAttribute(string section) { }
     }
 
     public class ObjectTypeAttribute : Attribute
     {
-        public ObjectTypeAttribute(Type type) { Type = type; }
-        public Type Type { get; private set; }
+        public ObjectTypeAttribute(Type type) { }
     }
 
     public class CompoundArrayAttribute : Attribute
     {
-        public CompoundArrayAttribute(string name, string firstName, string secondName)
-        {
-            Name = name;
-            FirstName = firstName;
-            SecondName = secondName;
-        }
-
-        public string Name { get; private set; }
-        public string FirstName { get; private set; }
-        public string SecondName { get; private set; }
+        public CompoundArrayAttribute(string name, string firstName, string secondName) { }
     }
 }

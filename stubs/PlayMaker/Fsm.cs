@@ -32,7 +32,6 @@ namespace HutongGames.PlayMaker
         public FsmState AddState(string name, params FsmStateAction[] actions)
         {
             FsmState s = new FsmState(name);
-            s.Fsm = this;
             s.AddAction(actions);
             states.Add(s);
             if (StartState == null)
@@ -245,7 +244,6 @@ namespace HutongGames.PlayMaker
         }
 
         public string Name { get; set; }
-        public Fsm Fsm { get; internal set; }
         public FsmStateAction[] Actions { get { return actions; } }
 
         // Host API: a new action with its Reset() defaults, as the editor gives them.

@@ -78,7 +78,6 @@ namespace HutongGames.PlayMaker
     {
         public FsmVector2() { }
         public FsmVector2(string name) : base(name) { }
-        public FsmVector2(FsmVector2 source) : base(source) { Value = source.Value; }
         public Vector2 Value { get; set; }
         public static implicit operator FsmVector2(Vector2 value) { return new FsmVector2 { Value = value }; }
     }
@@ -87,7 +86,6 @@ namespace HutongGames.PlayMaker
     {
         public FsmVector3() { }
         public FsmVector3(string name) : base(name) { }
-        public FsmVector3(FsmVector3 source) : base(source) { Value = source.Value; }
         public Vector3 Value { get; set; }
         public static implicit operator FsmVector3(Vector3 value) { return new FsmVector3 { Value = value }; }
     }
@@ -95,8 +93,6 @@ namespace HutongGames.PlayMaker
     public class FsmColor : NamedVariable
     {
         public FsmColor() { }
-        public FsmColor(string name) : base(name) { }
-        public FsmColor(FsmColor source) : base(source) { Value = source.Value; }
         public Color Value { get; set; }
         public static implicit operator FsmColor(Color value) { return new FsmColor { Value = value }; }
     }
@@ -105,7 +101,6 @@ namespace HutongGames.PlayMaker
     {
         public FsmGameObject() { }
         public FsmGameObject(string name) : base(name) { }
-        public FsmGameObject(FsmGameObject source) : base(source) { Value = source.Value; }
         public GameObject Value { get; set; }
         public static implicit operator FsmGameObject(GameObject value) { return new FsmGameObject { Value = value }; }
     }
@@ -113,8 +108,6 @@ namespace HutongGames.PlayMaker
     public class FsmObject : NamedVariable
     {
         public FsmObject() { }
-        public FsmObject(string name) : base(name) { }
-        public FsmObject(FsmObject source) : base(source) { Value = source.Value; }
         public UnityEngine.Object Value { get; set; }
         public static implicit operator FsmObject(UnityEngine.Object value) { return new FsmObject { Value = value }; }
     }
@@ -122,8 +115,6 @@ namespace HutongGames.PlayMaker
     public class FsmTexture : NamedVariable
     {
         public FsmTexture() { }
-        public FsmTexture(string name) : base(name) { }
-        public FsmTexture(FsmTexture source) : base(source) { Value = source.Value; }
         public Texture Value { get; set; }
         public static implicit operator FsmTexture(Texture value) { return new FsmTexture { Value = value }; }
     }
@@ -158,8 +149,7 @@ namespace HutongGames.PlayMaker
         public enum EventTarget
         {
             Self,
-            GameObject,
-            GameObjectFSM
+            GameObject
         }
 
         public EventTarget target;

@@ -7,7 +7,6 @@ namespace UnityEngine
         AudioClip() { }
 
         public int samples { get; private set; }
-        public int channels { get; private set; }
         public int frequency { get; private set; }
         public float length { get { return (float)samples / frequency; } }
 
@@ -16,7 +15,6 @@ namespace UnityEngine
             AudioClip clip = new AudioClip();
             clip.name = name;
             clip.samples = lengthSamples;
-            clip.channels = channels;
             clip.frequency = frequency;
             return clip;
         }
@@ -55,15 +53,6 @@ namespace UnityEngine
             {
                 isPlaying = false;
                 paused = true;
-            }
-        }
-
-        public void UnPause()
-        {
-            if (paused)
-            {
-                isPlaying = true;
-                paused = false;
             }
         }
 

@@ -205,8 +205,6 @@ namespace UnityEngine
                 if (c is T) list.Add((T)(Object)c);
         }
 
-        public bool CompareTag(string tag) { return this.tag == tag; }
-
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             bool received = false;

@@ -11,7 +11,7 @@ namespace UnityEngine
         static Dictionary<int, string> names;
         int m_Mask;
 
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
+        public int value { get { return m_Mask; } }
 
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
         public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
@@ -37,12 +37,6 @@ namespace UnityEngine
             foreach (KeyValuePair<int, string> pair in Names())
                 if (pair.Value == layerName) return pair.Key;
             return -1;
-        }
-
-        public static string LayerToName(int layer)
-        {
-            string name;
-            return Names().TryGetValue(layer, out name) ? name : "";
         }
     }
 }

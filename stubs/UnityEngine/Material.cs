@@ -8,9 +8,7 @@ namespace UnityEngine
     {
         Dictionary<string, object> values = new Dictionary<string, object>();
 
-        public Material(Shader shader) { this.shader = shader; }
-
-        public Shader shader { get; set; }
+        public Material(Shader shader) { }
 
         public void SetFloat(string name, float value) { values[name] = value; }
         public void SetColor(string name, Color value) { values[name] = value; }
@@ -19,7 +17,6 @@ namespace UnityEngine
         public float GetFloat(string name) { return MaterialPropertyBlock.Get<float>(values, name); }
         public Color GetColor(string name) { return MaterialPropertyBlock.Get<Color>(values, name); }
         public Vector4 GetVector(string name) { return MaterialPropertyBlock.Get<Vector4>(values, name); }
-        public Texture GetTexture(string name) { return MaterialPropertyBlock.Get<Texture>(values, name); }
     }
 
     public class Shader : Object

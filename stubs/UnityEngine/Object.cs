@@ -10,7 +10,7 @@ using System.Runtime.CompilerServices;
 namespace UnityEngine
 {
     [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52 }
+    public enum HideFlags { HideInHierarchy = 1, HideInInspector = 2, DontSave = 52 }
 
     public class Object
     {

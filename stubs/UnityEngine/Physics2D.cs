@@ -21,9 +21,7 @@ namespace UnityEngine
         Sides = 1,
         Above = 2,
         Below = 4,
-        CollidedSides = 1,
-        CollidedAbove = 2,
-        CollidedBelow = 4
+        CollidedSides = 1
     }
 
     public static class Physics2D

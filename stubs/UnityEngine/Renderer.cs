@@ -6,7 +6,6 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        public bool enabled { get; set; } = true;
         public string sortingLayerName { get; set; } = "Default";
         public int sortingOrder { get; set; }
         public Material sharedMaterial { get; set; }
@@ -14,7 +13,6 @@ namespace UnityEngine
 
         public Material material
         {
-            get { return sharedMaterial; }
             set { sharedMaterial = value; }
         }
 
@@ -63,7 +61,6 @@ namespace UnityEngine
     {
         internal Dictionary<string, object> values = new Dictionary<string, object>();
 
-        public bool isEmpty { get { return values.Count == 0; } }
         public void Clear() { values.Clear(); }
         public void SetFloat(string name, float value) { values[name] = value; }
         public void SetColor(string name, Color value) { values[name] = value; }

@@ -5,8 +5,8 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum TextureFormat { ARGB32 = 5, RGBA32 = 4 }
-    public enum TextureWrapMode { Repeat, Clamp }
-    public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
+    public enum TextureWrapMode { Clamp = 1 }
+    public enum RenderTextureFormat { Default = 7 }
 
     public class Texture : Object
     {
@@ -27,11 +27,8 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
-            this.format = format;
             pixels = new Color[width * height];
         }
-
-        public TextureFormat format { get; private set; }
 
         public static Texture2D whiteTexture { get { return white ?? (white = Filled(Color.white)); } }
         public static Texture2D blackTexture { get { return black ?? (black = Filled(Color.black)); } }
@@ -67,7 +64,6 @@ namespace UnityEngine
     {
         Sprite() { }
 
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; }
@@ -84,7 +80,6 @@ namespace UnityEngine
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
             Sprite s = new Sprite();
-            s.texture = texture;
             s.rect = rect;
             s.pivot = Vector2.Scale(pivot, rect.size);
             s.pixelsPerUnit = pixelsPerUnit;
