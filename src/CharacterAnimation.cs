@@ -162,11 +162,11 @@ namespace Clock
             else
             {
                 // Crossing cycles adds the rest of the earlier cycle plus the start of the later
-                // one; this handles one boundary only and is not negated for negative deltaTime.
+                // one, negated when going backwards; this handles one boundary only.
                 var periodEnd = AnimEvaluatePeriodToEnd(animIndex, Mathf.Min(startTime, endTime));
                 var periodStart = AnimEvaluatePeriodFromStart(animIndex, Mathf.Max(startTime, endTime));
 
-                return periodEnd + periodStart;
+                return deltaTime < 0 ? -(periodEnd + periodStart) : periodEnd + periodStart;
             }
         }
 

@@ -358,9 +358,7 @@ namespace Clock {
 			
 			result.flags = 0;
 			
-			// Of the feet contacts, the one with the largest absolute slope is kept. The
-			// comparison is against the signed value, so once a negative slope is stored any
-			// larger magnitude replaces it.
+			// Of the feet contacts, the one with the largest absolute slope is kept.
 			groundSlope = 0f;
 			
 			isTouchingGround = false;
@@ -377,7 +375,7 @@ namespace Clock {
 				// covers height - 2*radius, centred on the object.
 				if (contact.otherCollider == feetColl && localPosition.y < -(height / 2 - radius))
 				{
-					if (Mathf.Abs(targetX) > groundSlope)
+					if (Mathf.Abs(targetX) > Mathf.Abs(groundSlope))
 					{
 						groundSlope = targetX;
 					}

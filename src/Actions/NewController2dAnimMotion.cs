@@ -78,8 +78,7 @@ namespace Clock.Actions
                 if (restWeight <= 0) break;
                 if (nextInfo.length > 0)
                 {
-                    // This is sampled at the current state's normalized time, not nextInfo's.
-                    float normalizedCurTime = currentInfo.normalizedTime;
+                    float normalizedCurTime = nextInfo.normalizedTime;
                     if (speed.Value < 0)
                     {
                         normalizedCurTime = 1 - normalizedCurTime;

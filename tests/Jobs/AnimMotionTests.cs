@@ -65,7 +65,11 @@ namespace Clock.Tests.Jobs
             a.speed.Value = -1;
             Step(1, 0.1f);
             Near(new Vector2(-0.2f, -0.1f), motion.Value);
+            animator.Play("Walk", 0, 0.95f);
+            Step(1, 0.1f);
+            Near(new Vector2(-0.2f, -0.1f), motion.Value);
             a.speed.Value = 1;
+            animator.Play("Walk", 0, 0.95f);
             animator.CrossFade("Jump", 0.2f);
             Step(2, 0.1f);
             Near(new Vector2(0.15f, -0.1f), motion.Value);
