@@ -135,10 +135,7 @@ namespace HutongGames.PlayMaker
             if (go == null)
                 return;
             foreach (PlayMakerFSM f in go.GetComponents<PlayMakerFSM>())
-            {
-                if (eventTarget.target == FsmEventTarget.EventTarget.GameObject || f.FsmName == eventTarget.fsmName)
-                    f.Fsm.Event(fsmEvent);
-            }
+                f.Fsm.Event(fsmEvent);
         }
 
         public void SetState(string stateName)

@@ -154,6 +154,5 @@ namespace HutongGames.PlayMaker
 
         public EventTarget target;
         public FsmOwnerDefault gameObject;
-        public string fsmName;
     }
 }
