@@ -58,6 +58,20 @@ namespace Clock.Tests.Jobs
         }
 
         [Fact]
+        public void FeetWedgedBetweenTwoSteepCornersSlideOffTheSteeperOne()
+        {
+            // The feet (centre 0, 0) touch the right box's corner at 51 degrees, made first, and
+            // the left box's at 36, both too steep: the steeper one is kept, so the slide goes left.
+            Box(0.9f, -0.82f, 1, 1);
+            Box(-0.8f, -0.91f, 1, 1);
+            var c = Player(new Vector2(0, 0.5f));
+            AddActionFsm<Controller2dSimpleMove>(c.gameObject, out PlayMakerFSM fsm).speed = 0f;
+            Step(3);
+            Vector2 v = c.GetComponent<Rigidbody2D>().velocity;
+            Assert.True(v.x < -0.05f && v.y < -0.05f, v.ToString());
+        }
+
+        [Fact]
         public void MoveKeepsVelocityWithoutGravityAndMoveToFinishesAtTheTarget()
         {
             var c = Player(Vector2.zero);
