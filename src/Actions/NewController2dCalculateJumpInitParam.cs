@@ -68,8 +68,6 @@ namespace Clock.Actions
 
 			float risingT = jumpSpeedY/g;
 
-			float fallingT = disp-risingT;
-
 			float jumpSpeedX = Mathf.Sign(motion.Value.x)*Mathf.Max(Mathf.Abs(motion.Value.x), maxMoveSpeed.Value);
 
 			// Sign(0) returns 1 in Unity, so a zero x would otherwise become a full-speed jump.
