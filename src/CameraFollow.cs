@@ -93,10 +93,14 @@ public class CameraFollow : MonoBehaviour {
 			updateSmooth = this.smooth;
 		}
 
-		// Bails out when neither a camera is assigned nor one sits on this object. The
-		// secondary-target branch below still uses usingCamera directly.
+		// Bails out when neither a camera is assigned nor one sits on this object.
 		if (target == null || (usingCamera == null && GetComponent<Camera>() == null)) {
 			return;
+		}
+
+		Camera cam = usingCamera;
+		if (cam == null) {
+			cam = GetComponent<Camera>();
 		}
 
 		Vector3 cameraFollowTarget = target.transform.position;
@@ -108,10 +112,10 @@ public class CameraFollow : MonoBehaviour {
 			cameraFollowTarget = (target.transform.position + secondaryTarget.transform.position) / 2;
 
 			// 求出两个镜头在屏幕上的位置之差
-			Vector3 target1ScreenPos = usingCamera.WorldToViewportPoint(target.transform.position);
+			Vector3 target1ScreenPos = cam.WorldToViewportPoint(target.transform.position);
 			target1ScreenPos.z = 0f;
 
-			Vector3 target2ScreenPos = usingCamera.WorldToViewportPoint(secondaryTarget.transform.position);
+			Vector3 target2ScreenPos = cam.WorldToViewportPoint(secondaryTarget.transform.position);
 			target2ScreenPos.z = 0f;
 
 			// 两镜头距离
@@ -129,7 +133,7 @@ public class CameraFollow : MonoBehaviour {
 		} else {
 			// Without a secondary target, this keeps whatever depth the camera has drifted from
 			// its starting Z.
-			zOffset = this.transform.position.z - this.cameraZ;
+			zOffset = this.cameraZ - this.transform.position.z;
 		}
 
 
@@ -151,11 +155,6 @@ public class CameraFollow : MonoBehaviour {
 
 		// 限制镜头位置
 		if (cameraShowArea != null) {
-			Camera cam = usingCamera;
-			if (cam == null) {
-				cam = GetComponent<Camera>();
-			}
-
 			// 镜头范围的四角坐标（世界坐标系）
 			Vector3 areaWorldPosition = cameraShowArea.transform.TransformPoint(cameraShowArea.offset);
 			Vector3 areaWorldSize = cameraShowArea.transform.TransformVector(cameraShowArea.size / 2);

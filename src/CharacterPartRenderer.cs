@@ -25,10 +25,15 @@ namespace Clock
 			Renderer renderer = GetComponent<Renderer>();
 			MaterialPropertyBlock block = new MaterialPropertyBlock();
 			renderer.GetPropertyBlock(block);
-			// Without a texture the material's own stays.
+			// Without a texture the material's own shows. A block can't drop one value, so a part
+			// texture left from before goes with the rest of the block.
 			if (sprite != null)
 			{
 				block.SetTexture("_MainTex", sprite);
+			}
+			else if (block.GetTexture("_MainTex") != null)
+			{
+				block.Clear();
 			}
 			block.SetColor("_Color", color);
 			renderer.SetPropertyBlock(block);

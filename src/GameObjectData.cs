@@ -71,8 +71,8 @@ namespace Clock
         }
 
         /// <summary>
-        /// Activation is restored first. Behaviour enables are applied last, after the FSM and
-        /// counter data.
+        /// Activation is restored first. Behaviour enables are applied last, after the counter and
+        /// FSM data.
         /// </summary>
         public void GetValue(GameObject gameObject)
         {
@@ -82,6 +82,9 @@ namespace Clock
             gameObject.SetActive(isActiveSelf);
             transform.GetValue(gameObject.transform);
             animator.GetValue(gameObject.GetComponent<Animator>());
+            // Counter data goes before the FSMs, so a restored state's actions read the loaded
+            // phases and waypoint progress.
+            counterObject.GetValue(gameObject.GetComponent<CounterObject>());
             foreach (var fsm in gameObject.GetComponents<PlayMakerFSM>())
             {
                 foreach (var fsmData in fsms)
@@ -89,7 +92,6 @@ namespace Clock
                     fsmData.GetValue(fsm);
                 }
             }
-            counterObject.GetValue(gameObject.GetComponent<CounterObject>());
             Behaviour[] behaviours = gameObject.GetComponents<Behaviour>();
             // Only the shorter of the two counts is restored, so added or removed behaviours never
             // index out of range.

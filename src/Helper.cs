@@ -170,26 +170,23 @@ public static class Helper {
 				if (stateName == state.Name) {
 					// 在状态中寻找 Action
 					foreach (var act in state.Actions) {
-						// If no action matches, action holds the result of the last cast, which
-						// may be null or an action with a different name. Matching states later in
-						// the FSM overwrite earlier results.
 						action = act as ActionType;
 						// 发现指定 Action
 						if (null != action) {
 							// 如果在 Action 中同时指定了名字
 							if (actionName == null) {
 								// 忽略了名字
-								break;
+								return action;
 							} else if (action.Name == actionName) {
 								// 有对比条件并且检索成功
-								break;
+								return action;
 							}
 						}
 					}
 				}
 			}
 		}
-		return action;
+		return null;
 	}
 	#endregion
 

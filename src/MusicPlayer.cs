@@ -28,7 +28,7 @@ namespace Clock {
 
 		public void Play(string name) {
 			// Asking for the playing clip again does not restart it.
-			if (audioSource.clip != null && audioSource.clip.name == name) {
+			if (audioSource.clip != null && audioSource.clip.name == name && audioSource.isPlaying) {
 				// 如果是同一段音效，不播放，继续
 				return;
 			}

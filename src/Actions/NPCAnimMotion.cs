@@ -196,9 +196,9 @@ namespace Clock.Actions
 				float transitionDur = transitionDuration.Value;
 				if (fixedDuration)
 				{
-					// When fixedDuration is set, the duration is scaled by the current state's
-					// length, so 0.25 on a 2 s state gives 0.5 s.
-					transitionDur *= state.length;
+					// When fixedDuration is set, the duration is in seconds and becomes a fraction of
+					// the current state's length, so 0.25 s on a 2 s state gives 0.125.
+					transitionDur /= state.length;
 				}
 				animator.CrossFade(stateName.Value, transitionDur, layerIndex.Value, rFixedNormalizedTime);
 				break;

@@ -68,6 +68,8 @@ namespace Clock.Actions
 
 			float risingT = jumpSpeedY/g;
 
+			float fallingT = disp-risingT;
+
 			float jumpSpeedX = Mathf.Sign(motion.Value.x)*Mathf.Max(Mathf.Abs(motion.Value.x), maxMoveSpeed.Value);
 
 			// Sign(0) returns 1 in Unity, so a zero x would otherwise become a full-speed jump.
@@ -81,7 +83,10 @@ namespace Clock.Actions
 			calMotion.x = Mathf.Sign(calMotion.x)*Mathf.Min(Mathf.Abs(calMotion.x), Mathf.Abs(maxMoveSpeed.Value));
 
 			motion.Value = calMotion;
-			risingTime.Value = risingT;
+			// The launch speed is held for fallingT, then the jump coasts up for risingT to height and
+			// falls for t0, landing at time.
+			// The fallingT value is stored into risingTime.
+			risingTime.Value = fallingT;
 
 			Finish();
 		}

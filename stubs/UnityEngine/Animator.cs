@@ -143,7 +143,7 @@ namespace UnityEngine
                 l.current.time = normalizedTime;
         }
 
-        // transitionDuration is in seconds.
+        // transitionDuration is a fraction of the current state's length.
         public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
             int hash = StringToHash(stateName);
@@ -162,7 +162,7 @@ namespace UnityEngine
             if (keep == null)
                 l.fade = 0f;
             l.next = keep ?? new Slot { state = s };
-            l.fadeDuration = transitionDuration;
+            l.fadeDuration = transitionDuration * Info(l.current).length;
             if (!float.IsNegativeInfinity(normalizedTime))
                 l.next.time = normalizedTime;
         }

@@ -30,36 +30,29 @@ namespace UnityEngine
         public float minDistance { get; set; } = 1f;
         public float time { get; set; }
         public bool isPlaying { get; private set; }
-        bool paused;
 
-        // Playing again, or after a pause, starts from the beginning; otherwise from time.
+        // Playing again starts from the beginning; otherwise, after a pause too, from time.
         public void Play()
         {
             if (clip == null)
             {
                 return;
             }
-            if (isPlaying || paused)
+            if (isPlaying)
             {
                 time = 0f;
             }
             isPlaying = true;
-            paused = false;
         }
 
         public void Pause()
         {
-            if (isPlaying)
-            {
-                isPlaying = false;
-                paused = true;
-            }
+            isPlaying = false;
         }
 
         public void Stop()
         {
             isPlaying = false;
-            paused = false;
             time = 0f;
         }
 

@@ -13,7 +13,6 @@ namespace UnityEngine
         {
             Time.frameCount++;
             Time.deltaTime = seconds * Time.timeScale;
-            Time.time += Time.deltaTime;
             SendStart();
             if (Time.fixedDeltaTime > 0) fixedTime += Time.deltaTime;
             else fixedTime = 0;
@@ -37,6 +36,8 @@ namespace UnityEngine
             Coroutine.ResumeEndOfFrame();
             Object.DestroyPending();
             Input.buttonsDown.Clear();
+            // Time.time is the time at the beginning of a frame: the earlier frames' sum.
+            Time.time += Time.deltaTime;
         }
 
         static void SendStart()

@@ -101,6 +101,28 @@ namespace Clock.Tests.Jobs
         }
 
         [Fact]
+        public void OwnCameraKeepsItsDriftedDepthAndAimsBetweenTwoTargets()
+        {
+            var camGo = new GameObject("Cam");
+            camGo.transform.position = new Vector3(0, 0, -10);
+            camGo.AddComponent<Camera>();
+            follow = camGo.AddComponent<CameraFollow>();
+            follow.target = new GameObject("Player");
+            follow.mode = CameraFollow.CameraFollowMode.Normal;
+            follow.smooth = 1f;
+            follow.freezeZ = false;
+            follow.initOffset = new Vector3(0, 0, -10);
+            Step();
+            camGo.transform.position = new Vector3(0, 0, -15.6f);
+            Step(2);
+            Assert.Equal(-15.6f, camGo.transform.position.z, 4);
+            follow.secondaryTarget = new GameObject("Npc");
+            follow.secondaryTarget.transform.position = new Vector3(4, 0, 0);
+            Step();
+            Assert.Equal(2f, camGo.transform.position.x, 4);
+        }
+
+        [Fact]
         public void CameraEffectPassesSetGrayscaleBlurAndLayerLookup()
         {
             Rig(CameraFollow.CameraFollowMode.Normal, 1f);

@@ -136,6 +136,8 @@ namespace Clock.Tests.Jobs
             Assert.Same(headTex, head.sprite);
             fsm.SetState("Order");
             Assert.Null(body.sprite);
+            Step();
+            Assert.Null(Block(body).GetTexture("_MainTex"));
             Assert.Equal(new[] { 5, 10, -3 }, new[] { Order(back), Order(body), Order(head) });
         }
 

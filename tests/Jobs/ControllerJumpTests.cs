@@ -23,34 +23,38 @@ namespace Clock.Tests.Jobs
             init.motion = motion;
             init.maxMoveSpeed = max;
             init.risingTime = new FsmFloat();
-            var launch = Add<NewController2dSetFallenSpeed>(fsm, "Launch", "FINISHED", "Air");
-            launch.fallenSpeed = motion;
-            launch.isEveryFrame = false;
+            // The launch speed is held for risingTime, then the character is left to gravity.
+            Add<NewController2dSetFallenSpeed>(fsm, "Launch").fallenSpeed = motion;
+            Add<NewController2dSimpleMove>(fsm, "Launch").speed = motion;
             Add<NewController2dSimpleMove>(fsm, "Air").speed = motion;
             var rise = Add<NewController2dCalculateJumpRisingParam>(fsm, "Air");
             rise.motion = motion;
             rise.maxMoveSpeed = max;
             rise.horiAnimParam = new FsmFloat();
             rise.vertAnimParam = new FsmFloat();
-            Step();
+            Step(1, 0.005f);
             fsm.SetState("Init");
             double g = 9.81, d = 1.2 - Math.Sqrt(2 / g), f = Math.Sqrt(d * d - 2 / g);
-            Assert.Equal("Air", fsm.ActiveStateName);
+            Assert.Equal("Launch", fsm.ActiveStateName);
             Assert.Equal(2f, motion.Value.x);
             Assert.Equal(g * (d - f), motion.Value.y, 3);
-            Assert.Equal(d - f, init.risingTime.Value, 3);
+            Assert.Equal(f, init.risingTime.Value, 4);
+            float t = 0, top = 0, topAt = 0;
+            for (int n = 1; !c.isGrounded || t < 0.1f; n++)
+            {
+                Step(1, 0.005f);
+                t = n * 0.005f;
+                if (fsm.ActiveStateName == "Launch" && t >= init.risingTime.Value) fsm.SetState("Air");
+                if (c.transform.position.y > top) { top = c.transform.position.y; topAt = t; }
+            }
             Assert.Equal(1f, rise.horiAnimParam.Value);
             Assert.Equal(motion.Value.y, rise.vertAnimParam.Value);
-            float top = 0;
-            for (int i = 0; i < 30; i++)
-            {
-                Step();
-                top = Math.Max(top, c.transform.position.y);
-            }
-            Assert.InRange(top, 0.64f, 0.67f);
-            Assert.True(c.isGrounded);
+            Assert.InRange(top - 0.55f, 0.95f, 1.02f);
+            Assert.InRange(topAt, 0.72f, 0.78f);
+            Assert.InRange(t, 1.17f, 1.23f);
             Assert.Equal(0.55f, c.transform.position.y, 4);
-            Assert.Equal(0.04f * 31, c.transform.position.x, 3);
+            // One move a frame, one on entering Launch and one on entering Air.
+            Assert.Equal(2 * (t + 0.01f), c.transform.position.x, 3);
         }
 
         [Fact]

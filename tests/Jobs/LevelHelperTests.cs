@@ -74,6 +74,7 @@ namespace Clock.Tests.Jobs
         public void SmallSceneActionsStoreTheirAnswers()
         {
             EngineLoop.SetEditor(true);
+            Step(1, 0.5f);
             var parent = new GameObject("Parent");
             var child = new GameObject("Child");
             child.transform.SetParent(parent.transform, false);
@@ -143,6 +144,7 @@ namespace Clock.Tests.Jobs
             var named = FsmState.NewAction<WaitUntilNextFrame>();
             named.Name = "Second";
             fsm.AddState("Idle", first, named);
+            fsm.AddState("Idle", FsmState.NewAction<WaitUntilNextFrame>());
             Assert.True(Helper.FindFsmBool(go, "open", false, "Brain"));
             Assert.False(Helper.FindFsmBool(go, "open", false, "Other"));
             Assert.True(Helper.FindFsmBool(go, "shut", true));
@@ -150,6 +152,7 @@ namespace Clock.Tests.Jobs
             Assert.Equal(-5, Helper.FindGlobalFsmInt("Missing", -5));
             Assert.Same(first, go.FindActionInState<WaitUntilNextFrame>("Brain", "Idle"));
             Assert.Same(named, go.FindActionInState<WaitUntilNextFrame>("Brain", "Idle", "Second"));
+            Assert.Null(go.FindActionInState<WaitUntilNextFrame>("Brain", "Idle", "Third"));
             Assert.Null(go.FindActionInState<WaitUntilNextFrame>("Brain", "Walk"));
             var rock = new GameObject("Rock").AddComponent<SceneObject>();
             rock.gameObject.SetActive(false);

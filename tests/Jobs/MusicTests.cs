@@ -54,6 +54,8 @@ namespace Clock.Tests.Jobs
             Assert.Equal(1.5f, source.pitch);
             Run<MusicStop>(a => { });
             Assert.False(source.isPlaying);
+            Run<MusicPlay>(a => a.musicName = "Theme");
+            Assert.True(source.isPlaying);
         }
 
         [Fact]

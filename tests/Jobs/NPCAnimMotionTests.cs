@@ -93,6 +93,23 @@ namespace Clock.Tests.Jobs
         }
 
         [Fact]
+        public void FixedDurationCrossFadeLastsThatManySeconds()
+        {
+            var co = Walker(out var fsm, "Fade", "Back");
+            var fade = Npc.Motion(fsm, "Fade", "Run");
+            fade.playType = NPCAnimMotion.PlayType.CrossFade;
+            fade.fixedDuration = true;
+            fade.transitionDuration = 0.25f;
+            var anim = co.GetComponent<Animator>();
+            anim.AddState("Long", new AnimationClip("long", 2));
+            anim.Play("Long");
+            Step(12);
+            Assert.True(anim.GetNextAnimatorStateInfo(0).IsName("Run"));
+            Step();
+            Assert.True(anim.GetCurrentAnimatorStateInfo(0).IsName("Run"));
+        }
+
+        [Fact]
         public void WayPointsStraightAndBezierBothWaysKeepProgressInTheCounter()
         {
             var co = Walker(out var fsm, "Path", "PathBack", "Curve", "CurveBack");

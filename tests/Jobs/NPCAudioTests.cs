@@ -50,6 +50,11 @@ namespace Clock.Tests.Jobs
             Step(5);
             Assert.False(source.isPlaying);
             Assert.Equal(1.03f, source.time, 4);
+            audio.speed = 1f;
+            SetSingPercent(counter, 0.625f);
+            fsm.SetState("Sing");
+            Step(1, 0.025f);   // back from the pause: seeks to the phase position and plays on from it
+            Assert.Equal(1.525f, source.time, 4);
             fsm.SetState("Stop");
             Assert.Equal(0f, source.time);
             fsm.SetState("Sing");

@@ -135,6 +135,40 @@ namespace Clock.Tests.Jobs
         }
 
         [Fact]
+        public void LoadedNpcGoesOnAlongItsSavedWayPointSegment()
+        {
+            EngineLoop.LoadLevel("Path");
+            var co = Npc.Make(Npc.Phase("P", new[] { "Path" }, new[] { 1f }));
+            co.gameObject.AddComponent<KeyObject>();
+            var fsm = co.GetComponent<PlayMakerFSM>();
+            var walk = Npc.Motion(fsm, "Path", "Run");
+            walk.mode = NPCAnimMotion.MotionMode.GivenWayPoints;
+            walk.wayPoints = new FsmGameObject[4];
+            for (int i = 0; i < 4; i++)
+            {
+                walk.wayPoints[i] = new GameObject("W" + i);
+                walk.wayPoints[i].Value.transform.position = new Vector3((i + 1) / 2, i / 2, 0);
+            }
+            fsm.AddState("Idle");
+            string key = walk.GetWayName();
+            Step();
+            for (int i = 0; i < 200 && co.FindWayPointIndex(key) < 2; i++) Step();
+            Step(5);
+            Vector3 saved = co.transform.position;
+            Assert.True(Run<Save>());
+
+            fsm.SetState("Idle");
+            co.transform.position = Vector3.zero;
+            co.SetWayPointIndex(key, 0);
+            Assert.True(Run<Load>());
+            Assert.Equal("Path", fsm.ActiveStateName);
+            Step(5);
+            Assert.Equal(2, co.FindWayPointIndex(key));
+            Assert.Equal(1f, co.transform.position.y, 4);
+            Assert.True(co.transform.position.x > saved.x);
+        }
+
+        [Fact]
         public void KeepActivationAndInactiveRecoverCenter()
         {
             EngineLoop.LoadLevel("Keep");

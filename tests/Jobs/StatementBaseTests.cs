@@ -45,7 +45,7 @@ namespace Clock.Tests.Jobs
             Assert.Equal(5, UpdatesIn(StateUpdateMode.Update));
             Assert.Equal(5, UpdatesIn(StateUpdateMode.EndOfFrameUpdate));
             Assert.Equal(11, UpdatesIn(StateUpdateMode.FixedUpdate));   // 0.02 s fixed steps
-            Assert.Equal(3, UpdatesIn(StateUpdateMode.CustomUpdate));   // every 0.1 s
+            Assert.Equal(2, UpdatesIn(StateUpdateMode.CustomUpdate));   // every 0.1 s: at 0 and 0.1
         }
     }
 }
