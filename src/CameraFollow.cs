@@ -93,14 +93,14 @@ public class CameraFollow : MonoBehaviour {
 			updateSmooth = this.smooth;
 		}
 
-		// Bails out when neither a camera is assigned nor one sits on this object.
-		if (target == null || (usingCamera == null && GetComponent<Camera>() == null)) {
-			return;
-		}
-
 		Camera cam = usingCamera;
 		if (cam == null) {
 			cam = GetComponent<Camera>();
+		}
+
+		// Bails out when neither a camera is assigned nor one sits on this object.
+		if (target == null || cam == null) {
+			return;
 		}
 
 		Vector3 cameraFollowTarget = target.transform.position;
