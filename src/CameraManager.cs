@@ -34,9 +34,8 @@ public class CameraManager : MonoBehaviour {
 		}
 
 		// 前景摄像机显示遮罩
-		if (cameras.Length > 0) {
-			// This uses the last array slot even when it is null, whereas isLastRendering below
-			// skips null entries.
+		// The cover stays with the last array slot; an empty last slot shows no cover.
+		if (cameras.Length > 0 && cameras[cameras.Length-1] != null) {
 			cameras[cameras.Length-1].useCoverColor = true;
 		}
 
@@ -75,9 +74,10 @@ public class CameraManager : MonoBehaviour {
 		// 跟随组件使用第一个摄像机
 		if (cameras != null && cameras.Length > 0) {
 			CameraFollow follow = GetComponent<CameraFollow> ();
-			if (follow != null) {
-				// Uses cameras[0] as it stands, even when the first array slot is null.
-				follow.usingCamera = cameras[0].GetComponent<Camera> ();
+			// The first camera that is set, as for the background camera above.
+			CameraEffect firstCamera = System.Array.Find(cameras, cam => cam != null);
+			if (follow != null && firstCamera != null) {
+				follow.usingCamera = firstCamera.GetComponent<Camera> ();
 			}
 		}
 	}
@@ -87,6 +87,10 @@ public class CameraManager : MonoBehaviour {
 		// Returns the first camera whose cullingMask includes the layer. If several cameras share
 		// the layer, the earlier entry wins.
 		foreach (var cam in cameras) {
+			if (cam == null) {
+				continue;
+			}
+
 			// 摄像机组件
 			Camera camera = cam.GetComponent<Camera> ();
 
@@ -102,14 +106,14 @@ public class CameraManager : MonoBehaviour {
 	public Color coverColor {
 		get {
 			// 没有摄像机
-			if (cameras.Length == 0) {
+			if (cameras.Length == 0 || cameras[cameras.Length-1] == null) {
 				return Color.clear;
 			}
 
 			return cameras[cameras.Length-1].coverColor;
 		}
 		set {
-			if (cameras.Length > 0) {
+			if (cameras.Length > 0 && cameras[cameras.Length-1] != null) {
 				cameras [cameras.Length - 1].coverColor = value;
 			}
 		}

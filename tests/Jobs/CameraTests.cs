@@ -76,6 +76,14 @@ namespace Clock.Tests.Jobs
             Assert.Equal(CameraClearFlags.Color, front.GetComponent<Camera>().clearFlags);
             Assert.Equal(new Color(0, 0, 0, 0), Mat(front).GetColor("_ClearColor"));
             Assert.Equal(Color.red, Mat(front).GetColor("_CoverColor"));
+
+            // Empty first and last slots: the set cameras still render, follow and answer.
+            manager.cameras = new[] { null, front, back, null };
+            Step();
+            Assert.Same(front.GetComponent<Camera>(), follow.usingCamera);
+            Assert.True(front.isFirstRendering && back.isLastRendering && !back.useCoverColor);
+            Assert.Equal(Color.clear, manager.coverColor);
+            Assert.Same(front, manager.GetCameraEffect(0));
         }
 
         [Fact]
