@@ -67,6 +67,10 @@ namespace Clock
             get
             {
                 var huds = FindObjectsOfType<HUDManager>();
+                if (huds.Length == 0)
+                {
+                    return null;
+                }
                 if (huds.Length > 1)
                 {
                     Debug.LogError("Find more than one HUDManager");

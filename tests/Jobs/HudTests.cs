@@ -15,6 +15,7 @@ namespace Clock.Tests.Jobs
         public void PauseButtonShowsMenuAndStopsTimeThenSameButtonResumes()
         {
             Time.fixedDeltaTime = 0.01f;
+            Assert.Null(HUDManager.hud);
             var hud = new GameObject("HUD").AddComponent<HUDManager>();
             hud.pauseButtonName = "Pause";
             var ui = Child(hud.gameObject, "HUDUI").AddComponent<HUDUI>();
