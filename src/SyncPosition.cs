@@ -55,8 +55,7 @@ namespace Clock
 
         void Awake()
         {
-            // With no target at Awake the runtime offset stays zero, not initOffset.
-            if (target != null && !isOuterOffset)
+            if (!isOuterOffset)
             {
                 _offset = initOffset;
             }

@@ -159,6 +159,16 @@ namespace Clock.Tests.Jobs
             Step();
             Assert.Equal(new Vector3(9, 1, 1), go.transform.position);
 
+            // A target given after Awake still gets initOffset.
+            var late = new GameObject("Late");
+            late.SetActive(false);
+            var lateSync = late.AddComponent<SyncPosition>();
+            lateSync.initOffset = new Vector3(0, 0, 1);
+            late.SetActive(true);
+            lateSync.target = a;
+            Step();
+            Assert.Equal(new Vector3(0, 0, 1), late.transform.position);
+
             // Physical mode moves only on fixed steps.
             sync.mode = SyncPosition.SyncMode.Physical;
             b.position = new Vector3(4, 4, 0);
