@@ -155,10 +155,10 @@ namespace Clock
 
             if (shouldGenCurveTex)
             {
-                // Stepping by 1/255 in floats may stop just short of 1.0, so column 255 can be
-                // left unwritten; Floor maps each step to columns 0, 1, 2 and so on.
-                for (float i = 0.0f; i <= 1.0f; i += 1.0f / 255.0f)
+                // Each of the 256 columns takes the curves at column / 255, from 0 to 1.
+                for (int column = 0; column < 256; column++)
                 {
+                    float i = column / 255.0f;
                     // All three rows start from the shared rgb curve plus offset, then go through
                     // their own channel curve; row 0 uses redChannel.
                     float rgb = Mathf.Clamp(rgbChannel.Evaluate(i) + rgbOffset, 0.0f, 1.0f);
@@ -168,9 +168,9 @@ namespace Clock
                     g = Mathf.Clamp(greenChannel.Evaluate(g), 0.0f, 1.0f);
                     b = Mathf.Clamp(blueChannel.Evaluate(b), 0.0f, 1.0f);
 
-                    tex.SetPixel((int)Mathf.Floor(i * 255.0f), 0, new Color(rgb, rgb, rgb));
-                    tex.SetPixel((int)Mathf.Floor(i * 255.0f), 1, new Color(g, g, g));
-                    tex.SetPixel((int)Mathf.Floor(i * 255.0f), 2, new Color(b, b, b));
+                    tex.SetPixel(column, 0, new Color(rgb, rgb, rgb));
+                    tex.SetPixel(column, 1, new Color(g, g, g));
+                    tex.SetPixel(column, 2, new Color(b, b, b));
                 }
 
                 tex.Apply();
