@@ -119,7 +119,7 @@ namespace Clock
             if (Helper.isInEditMode)
             {
                 UpdateMaterial();
-                UpdateTexture(false);
+                UpdateTexture(true);
             }
             else
             {
