@@ -114,6 +114,16 @@ namespace Clock
             }
         }
 
+        void OnDestroy()
+        {
+            // The DontSave curve texture is never unloaded with the scene, so it goes with this
+            // component.
+            if (tex != null)
+            {
+                DestroyImmediate(tex);
+            }
+        }
+
         void OnWillRenderObject()
         {
             if (Helper.isInEditMode)

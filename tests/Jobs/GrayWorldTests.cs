@@ -51,6 +51,9 @@ namespace Clock.Tests.Jobs
             Step(5, 0.1f);
             Assert.Equal(0f, so.grayIntensity);
             Assert.Equal(0f, Block(child).GetFloat("_GrayIntensity"));
+            Object.Destroy(go);
+            Step();
+            Assert.True(curve == null);
         }
 
         [Fact]
