@@ -86,6 +86,13 @@ namespace Clock {
 			}
 		}
 
+		// The DontSave material is never unloaded with the scene, so it goes with this component.
+		void OnDestroy() {
+			if (renderMaterial != null) {
+				DestroyImmediate(renderMaterial);
+			}
+		}
+
 		void OnPreRender() {
 			Camera currentCamera = GetComponent <Camera>();
 

@@ -84,6 +84,9 @@ namespace Clock.Tests.Jobs
             Assert.True(front.isFirstRendering && back.isLastRendering && !back.useCoverColor);
             Assert.Equal(Color.clear, manager.coverColor);
             Assert.Same(front, manager.GetCameraEffect(0));
+            GameObject.Destroy(back.gameObject);
+            Step();
+            Assert.True(Mat(back) == null);
         }
 
         [Fact]
