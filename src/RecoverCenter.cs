@@ -145,6 +145,10 @@ namespace Clock
 						{
 							Renderer renderer = sceneObject.GetComponent<Renderer>();
 
+							// A scene object without a renderer has nothing to gray.
+							if (renderer == null)
+								continue;
+
 							Vector3 currentLeft = renderer.bounds.center + Vector3.left * renderer.bounds.extents.x;
 							Vector3 currentRight = renderer.bounds.center + Vector3.right * renderer.bounds.extents.x;
 
@@ -203,6 +207,10 @@ namespace Clock
 						if ((1 << sceneObject.gameObject.layer & mask) != 0)
 						{
 							Renderer renderer = sceneObject.GetComponent<Renderer>();
+
+							// A scene object without a renderer has nothing to gray.
+							if (renderer == null)
+								continue;
 
 							Vector3 currentLeft = renderer.bounds.center + Vector3.left * renderer.bounds.extents.x;
 							Vector3 currentRight = renderer.bounds.center + Vector3.right * renderer.bounds.extents.x;

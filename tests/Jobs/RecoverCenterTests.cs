@@ -25,6 +25,8 @@ namespace Clock.Tests.Jobs
             cam.cullingMask = 1 << 8;
             inMask = Sprite("Npc", 8);
             outOfMask = Sprite("Back", 0);
+            // A scene object with no renderer, as a grouping parent may hold.
+            new GameObject("Group") { layer = 8 }.AddComponent<SceneObject>();
             var center = new GameObject("Center").AddComponent<RecoverCenter>();
             center.type = type;
             return center;
