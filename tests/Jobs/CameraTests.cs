@@ -125,7 +125,7 @@ namespace Clock.Tests.Jobs
             follow.initOffset = new Vector3(0, 0, -10);
             Step();
             camGo.transform.position = new Vector3(0, 0, -15.6f);
-            Step(2);
+            Step(3);
             Assert.Equal(-15.6f, camGo.transform.position.z, 4);
             follow.secondaryTarget = new GameObject("Npc");
             follow.secondaryTarget.transform.position = new Vector3(4, 0, 0);
