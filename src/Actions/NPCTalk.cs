@@ -153,11 +153,10 @@ namespace Clock.Actions
             // resume from the proxy's stored time only while the text stays the same.
             bool contentChanged = _proxy.content != talkContent.Value;
 
-            if (talkContent.UseVariable)
+            if (talkContent.UseVariable && letterPerSecond.Value != 0)
             {
                 // With variable text the duration comes from its length, e.g. 30 letters at 15 per
-                // second gives 2 seconds. The default letterPerSecond of 0 makes this divide by
-                // zero.
+                // second gives 2 seconds. The default letterPerSecond of 0 keeps the given talkTime.
                 talkTime.Value = talkContent.Value.Length / letterPerSecond.Value;
             }
             if (!fontSize.IsNone)
@@ -184,7 +183,7 @@ namespace Clock.Actions
             {
                 curTime = initTime.Value;                
             }
-            else if (syncPhase)
+            else if (syncPhase && counter != null)
             {
                 // The counter direction is switched only while the first DoTalk runs and is then
                 // restored, so the counter's own state is left as it was.
@@ -304,7 +303,7 @@ namespace Clock.Actions
             {
                 case TalkType.InPhase:
                 case TalkType.InState:
-                    isFinished = curTime >= totalTime && curTime <= 0;
+                    isFinished = Mathf.Sign(speed.Value) > 0 && curTime >= totalTime || Mathf.Sign(speed.Value) < 0 && curTime <= 0;
                     break;
                 case TalkType.Seperated:
                     // Forward speed finishes at the end of the timeline and rewind finishes at 0.

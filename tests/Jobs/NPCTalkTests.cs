@@ -66,7 +66,8 @@ namespace Clock.Tests.Jobs
         public void SeperatedTalkFadesInRevealsHoldsFadesOutThenFinishes()
         {
             var fsm = Npc("Npc", out GameObject npc);
-            AddTalk(fsm.AddState("Talk").AddTransition("DONE", "Done"), "ab cd");
+            // Phase sync on a talker with no counter: a plain talk.
+            AddTalk(fsm.AddState("Talk").AddTransition("DONE", "Done"), "ab cd").syncPhase = true;
             fsm.AddState("Done");
             Step(5);
             Assert.Equal("_Npc's TalkBubble", Proxy(npc).talkBubble.name);
@@ -119,6 +120,8 @@ namespace Clock.Tests.Jobs
             tc.talkContent = new FsmString { UseVariable = true, Name = "line" };
             tc.letterPerSecond = 10f;
             fsmC.AddState("Done");
+            var td = AddTalk(Npc("D", out GameObject d).AddState("Talk"), "");
+            td.talkContent = new FsmString { UseVariable = true, Value = "abcde" };
             Step();
             Assert.Equal("<b>ab</b> " + H + H, Text(a));
             Assert.Equal(0.72f, ta.storeTime.Value, 3);
@@ -126,6 +129,7 @@ namespace Clock.Tests.Jobs
             Assert.Equal(0.1f, Alpha(b), 3);
             Assert.Equal(0.5f, tc.talkTime.Value);
             Assert.InRange(StepUntilLeft(fsmC, "Talk"), 43, 45);
+            Assert.Equal(1f, td.talkTime.Value);   // no letter rate: the given talk time
         }
 
         [Fact]
@@ -157,7 +161,7 @@ namespace Clock.Tests.Jobs
         }
 
         [Fact]
-        public void InPhaseAndInStateTakeTheirTimeFromTheCounterAndNeverFinish()
+        public void InPhaseAndInStateTakeTheirTimeFromTheCounterAndFinishAtTheEnd()
         {
             var phase = CounterNpc(out PlayMakerFSM fsmP, out NPCTalk inPhase, NPCTalk.TalkType.InPhase).topPhase;
             phase.percent = 0.55f;
@@ -174,8 +178,8 @@ namespace Clock.Tests.Jobs
             Step(5);
             Assert.Equal(2.4f, inPhase.curTime, 3);
             Assert.Equal(1.4f, inState.curTime, 3);
-            Assert.Equal("Talk", fsmP.ActiveStateName);
-            Assert.Equal("Talk", fsmS.ActiveStateName);
+            Assert.Equal("Done", fsmP.ActiveStateName);
+            Assert.Equal("Done", fsmS.ActiveStateName);
         }
 
         [Fact]
