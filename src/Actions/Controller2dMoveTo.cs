@@ -118,11 +118,13 @@ namespace Clock.Actions
 
 
 
-			// Not scaled by frame time; e.g. a target 3 right and 4 up with maxSpeed 10 gives
-			// (6,8) and movementSpeed +10. Mathf.Sign of 0 is 1, so a target straight above or
-			// below gives +maxSpeed.
-			movement = (targetPos - (Vector2)go.transform.position).normalized * maxSpeed.Value;
-			movementSpeed = Mathf.Sign ( (targetPos - (Vector2)go.transform.position).x) * maxSpeed.Value;
+			// Velocities in units per second: a target 3 right and 4 up with maxSpeed 10 gives
+			// (6,8) and movementSpeed +10. Within one frame's reach the speed drops so the body
+			// stops on the target instead of passing it: 0.1 away in a 0.02 s frame gives 5.
+			Vector2 toTarget = targetPos - (Vector2)go.transform.position;
+			float reach = maxSpeed.Value * Time.deltaTime;
+			movement = toTarget.normalized * (toTarget.magnitude < reach ? toTarget.magnitude / Time.deltaTime : maxSpeed.Value);
+			movementSpeed = Mathf.Sign (toTarget.x) * (Mathf.Abs(toTarget.x) < reach ? Mathf.Abs(toTarget.x) / Time.deltaTime : maxSpeed.Value);
 
 			return true;
 		}

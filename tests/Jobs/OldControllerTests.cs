@@ -55,6 +55,11 @@ namespace Clock.Tests.Jobs
             Step(50);
             Assert.InRange(c.transform.position.x, 2.95f, 3f);
             Assert.Equal(y, c.transform.position.y, 4);
+            var to = fsm.AddState("To").AddAction<Controller2dMoveTo>();
+            to.targetPosition = new Vector2(2.7f, y);
+            fsm.SetState("To");
+            Step(5);
+            Assert.True(to.Finished);
         }
 
         [Fact]
@@ -97,6 +102,12 @@ namespace Clock.Tests.Jobs
             x = c.transform.position.x;
             Step(5);
             Assert.Equal(new Vector3(x, 0, 0), c.transform.position);
+            // The default speed (0.2 a step) slows down for the last 0.1 instead of passing it.
+            to.maxSpeed = 10f;
+            to.targetPosition = new Vector2(x + 0.3f, 0);
+            fsm.SetState("To");
+            Step(5);
+            Assert.Equal("Stop", fsm.ActiveStateName);
         }
 
         [Fact]
