@@ -115,6 +115,12 @@ namespace Clock.Actions
             {
                 storedFixedMotion.Value = diff;
             }
+            // A side entrance reached along x, its height dropped above, finishes with the zero
+            // step stored.
+            if (Mathf.Approximately(diff.magnitude, 0))
+            {
+                Finish();
+            }
         }
     }
 }

@@ -157,6 +157,7 @@ public class EntranceTests : SceneTest
         c.footPosition = new Vector3(-3, 5);
         Step();
         Assert.Equal("Done", fsm.ActiveStateName);
+        Assert.True(rotOut.Finished);
     }
 
     [Fact]
