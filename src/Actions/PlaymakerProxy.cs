@@ -286,7 +286,7 @@ namespace Clock.Actions
     }
 
     /// <summary>
-    /// Finishes on the first update where any enabled condition holds. With checkName and
+    /// Finishes on the first update where every enabled condition holds. With checkName and
     /// checkPercent both off it never finishes.
     /// </summary>
     [TooltipAttribute("Wait until condition is finished")]
@@ -358,10 +358,10 @@ namespace Clock.Actions
             
             if (checkPercent)
             {
-                // The result is OR'd with the name test, so either test alone can finish. With the
-                // defaults 1 and 0, the wait ends when normalizedTime reaches 1.0 (end of the
-                // first pass) or drops below 0.
-                isFinished |= currentState.normalizedTime >= finishGreaterThan.Value || currentState.normalizedTime < finishLesserThan.Value;
+                // With checkName too, both tests must pass, so the named state has to reach the
+                // percent. With the defaults 1 and 0, the wait ends when normalizedTime reaches 1.0
+                // (end of the first pass) or drops below 0.
+                isFinished = (!checkName || isFinished) && (currentState.normalizedTime >= finishGreaterThan.Value || currentState.normalizedTime < finishLesserThan.Value);
             }
 
             if (isFinished)

@@ -87,11 +87,17 @@ namespace Clock.Tests.Jobs
             byPercent.checkName = false;
             byPercent.checkPercent = true;
             byPercent.finishedEvent = new FsmEvent("END");
+            var both = Wait<WaitCurrentAnimatorStateFinish>(animator, out PlayMakerFSM fsm3);
+            both.stateName = "Attack";
+            both.checkPercent = true;   // the named state must reach the percent too
+            both.finishedEvent = new FsmEvent("END");
             animator.Play("Attack", 0, 0);
             Step(4, 0.25f);
             Assert.Equal("Wait", fsm2.ActiveStateName);
+            Assert.Equal("Wait", fsm3.ActiveStateName);
             Step(1, 0.25f);   // normalized time 1 reached
             Assert.Equal("Done", fsm2.ActiveStateName);
+            Assert.Equal("Done", fsm3.ActiveStateName);
         }
 
         [Fact]
