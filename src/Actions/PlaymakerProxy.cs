@@ -115,8 +115,10 @@ namespace Clock.Actions
         private void DoVector2MultiplyXY()
         {
             Vector2 v = vector2Variable.Value;
-            v.x *= multiplyX.Value;
-            v.y *= multiplyY.Value;
+            // Per second, each factor is spread over the frame's time, so X 0.5 halves x once a
+            // second at any frame rate.
+            v.x *= isPerSecond ? Mathf.Pow(multiplyX.Value, Time.deltaTime) : multiplyX.Value;
+            v.y *= isPerSecond ? Mathf.Pow(multiplyY.Value, Time.deltaTime) : multiplyY.Value;
 
             vector2Variable.Value = v;
         }

@@ -18,6 +18,13 @@ namespace Clock.Tests.Jobs
             action.multiplyY = -1f;
             Step();
             Assert.Equal(new Vector2(1, -3), action.vector2Variable.Value);
+            var perSecond = AddActionFsm<Vector2MultiplyXY>(new GameObject("Other"), out fsm);
+            perSecond.vector2Variable = new Vector2(8, 8);
+            perSecond.multiplyX = 0.5f;
+            perSecond.multiplyY = 1f;
+            perSecond.isEveryFrame = perSecond.isPerSecond = true;
+            Step(50);   // one second
+            Assert.InRange(perSecond.vector2Variable.Value.x, 3.9f, 4.1f);
         }
 
         [Fact]
