@@ -32,6 +32,11 @@ namespace Clock.Actions
 			}
 		}
 
+		public override void OnUpdate()
+		{
+			DoConvertVector2ToVector3();
+		}
+
 		public override void OnExit()
 		{
 			DoConvertVector2ToVector3();

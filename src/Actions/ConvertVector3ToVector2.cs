@@ -32,6 +32,11 @@ namespace Clock.Actions
 			}
 		}
 
+		public override void OnUpdate()
+		{
+			DoConvertVector3ToVector2();
+		}
+
 		public override void OnExit()
 		{
 			DoConvertVector3ToVector2();

@@ -28,7 +28,7 @@ namespace Clock.Tests.Jobs
         }
 
         [Fact]
-        public void ConversionsStoreOnEnterAndAgainOnExit()
+        public void ConversionsStoreOnEnterEveryFrameAndOnExit()
         {
             var go = new GameObject("Holder");
             var to3 = AddActionFsm<ConvertVector2ToVector3>(go, out PlayMakerFSM fsm);
@@ -40,6 +40,13 @@ namespace Clock.Tests.Jobs
             Step();
             Assert.Equal(new Vector3(2, 5, 0), to3.storeVector3.Value);
             Assert.Equal(new Vector2(2, 5), to2.storeVector2.Value);
+            to3.isEveryFrame = to2.isEveryFrame = true;
+            fsm.SetState("State");
+            to3.vector2.Value = new Vector2(4, 4);
+            to2.vector3.Value = new Vector3(4, 4, 4);
+            Step();
+            Assert.Equal(new Vector3(4, 4, 0), to3.storeVector3.Value);
+            Assert.Equal(new Vector2(4, 4), to2.storeVector2.Value);
             to3.vector2.Value = new Vector2(1, 1);
             to2.vector3.Value = new Vector3(3, 4, 5);
             fsm.SetState("Other");
