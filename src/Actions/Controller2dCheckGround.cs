@@ -69,9 +69,15 @@ namespace Clock.Actions
                 LayerMask mask = new LayerMask();
                 foreach (var maskName in layerMasks)
                 {
-                    // NameToLayer returns -1 for an unknown name, and shifting 1 by -1 sets only
-                    // the top bit instead of failing.
-                    mask = mask | (1 << LayerMask.NameToLayer(maskName.Value));
+                    // NameToLayer returns -1 for an unknown name, which is reported and skipped,
+                    // as shifting 1 by -1 would set the top bit, layer 31.
+                    int layer = LayerMask.NameToLayer(maskName.Value);
+                    if (layer < 0)
+                    {
+                        Debug.LogError(Owner.name + ": no layer named \"" + maskName.Value + "\"");
+                        continue;
+                    }
+                    mask = mask | (1 << layer);
                 }
 
                 CharacterController2D.CheckGroundResult checkRes 

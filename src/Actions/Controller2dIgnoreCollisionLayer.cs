@@ -61,8 +61,15 @@ namespace Clock.Actions
 			foreach (var name in layerNames)
 			{
 				// Each name becomes one bit; clearing it removes that layer, setting it adds it,
-				// and the other bits are kept. Repeating a name changes nothing further.
-				int mask = 1 << LayerMask.NameToLayer(name.Value);
+				// and the other bits are kept. Repeating a name changes nothing further. A name
+				// that is no layer is reported and skipped, as shifting by its -1 would take bit 31.
+				int layer = LayerMask.NameToLayer(name.Value);
+				if (layer < 0)
+				{
+					Debug.LogError(Owner.name + ": no layer named \"" + name.Value + "\"");
+					continue;
+				}
+				int mask = 1 << layer;
 				if (ignoreCollision)
 				{
 					controller2d.layerMask &= ~mask;

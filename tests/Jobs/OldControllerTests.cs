@@ -133,16 +133,19 @@ namespace Clock.Tests.Jobs
         public void LayerActionsChooseWhichContactsAndGroundCount()
         {
             Box(0, -1, 20, 1);
+            var layer31 = Box(0, -1, 20, 1);   // an unknown name must not stand for layer 31
+            layer31.layer = 31;
             var c = Player(new Vector2(0, 0.51f));
             var ground = AddActionFsm<Controller2dCheckGround>(c.gameObject, out PlayMakerFSM fsm);
             ground.layerMasks = new FsmString[] { "NPC", "Unknown" };
             var layer = fsm.AddState("Layer").AddAction<Controller2dIgnoreCollisionLayer>();
-            layer.layerNames = new FsmString[] { "Default", "NPC" };
+            layer.layerNames = new FsmString[] { "Default", "NPC", "Unknown" };
             var all = fsm.AddState("All").AddAction<Controller2dIgnoreAllCollision>();
             var fall = fsm.AddState("Fall").AddAction<Controller2dSimpleMove>();
             fall.speed = 0f;
             Step();
             Assert.False(ground.storeResult.Value);
+            Object.DestroyImmediate(layer31);
             ground.layerMasks = new FsmString[] { "Default" };
             fsm.SetState("State");
             Assert.True(ground.storeResult.Value);
