@@ -229,8 +229,8 @@ namespace Clock.Actions
 
 		public override void OnUpdate()
 		{
-			isFirstFrame = false;
 			DoAnimMotion();
+			isFirstFrame = false;
 			if (useCountdown)
 			{
 				countingTime += Time.deltaTime;

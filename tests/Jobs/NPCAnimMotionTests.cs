@@ -58,6 +58,12 @@ namespace Clock.Tests.Jobs
             Assert.Equal("End", fsm.ActiveStateName);
             Assert.Equal(0f, co.transform.position.x, 2);
             Assert.Equal(0f, co.topPhase.percent, 2);
+            // Entered again on its finished clip: the first update does not check for the end.
+            fsm.SetState("Back");
+            Step();
+            Assert.Equal("Back", fsm.ActiveStateName);
+            Step();
+            Assert.Equal("End", fsm.ActiveStateName);
         }
 
         [Fact]
