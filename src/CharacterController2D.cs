@@ -310,7 +310,7 @@ namespace Clock {
 			// Point minus centroid of a circle cast points from the circle centre toward the
 			// contact; Atan of x/y turns it into a tilt angle in radians.
 			Vector2 normal = hitInfo.point - hitInfo.centroid;
-			float localY = transform.InverseTransformPoint(hitInfo.point).y;
+			float localY = transform.InverseTransformPoint(hitInfo.point).y - offset.y;
 			
 			float targetX = Mathf.Atan(normal.x / normal.y);
 			float fixedY = -(height / 2 - radius + Mathf.Cos(targetX) * feetColl.radius + skinWidth * 0.5f);
@@ -365,14 +365,15 @@ namespace Clock {
 			
 			foreach (ContactPoint2D contact in contactList)
 			{
-				Vector2 localPosition = transform.InverseTransformPoint(contact.point);
+				// Measured from offset, the centre of the colliders.
+				Vector2 localPosition = (Vector2)transform.InverseTransformPoint(contact.point) - offset;
 				
 				// Atan(x/y) of the normal gives the surface tilt in radians: 0 is flat, and it
 				// goes toward ±π/2 as the surface turns into a wall.
 				float targetX = Mathf.Atan(contact.normal.x / contact.normal.y);
 				
 				// Feet contacts only count when they lie below the bottom of the box; the box
-				// covers height - 2*radius, centred on the object.
+				// covers height - 2*radius, centred on offset.
 				if (contact.otherCollider == feetColl && localPosition.y < -(height / 2 - radius))
 				{
 					if (Mathf.Abs(targetX) > Mathf.Abs(groundSlope))

@@ -190,7 +190,7 @@ namespace Clock {
 			//Pull out Begin.
 			//Left, Right, Up, Down.
 			int safeCount = 10;
-			// On each side, checkCount parallel lines are cast out to half the size plus
+			// On each side, checkCount parallel lines are cast out to half the scaled size plus
 			// skinWidth; the nearest hit pushes the box back so that the gap becomes skinWidth.
 			// Example: checkCount 5 and a height of 1 give lines spaced 0.25 apart.
 			for (int type = 0; type < 4; type++) {
@@ -212,30 +212,30 @@ namespace Clock {
 				switch (type) {
                 case 0:
                     cDirection = Vector2.left;
-                    cDistance = size.x / 2 + skinWidth;
+                    cDistance = realSize.x / 2 + skinWidth;
                     checkDirection = Vector2.up;
-                    checkDistance = size.y / (checkCount - 1);
+                    checkDistance = realSize.y / (checkCount - 1);
 				break;
 				
 				case 1:
 					cDirection = Vector2.right;
-                    cDistance = size.x / 2 + skinWidth;
+                    cDistance = realSize.x / 2 + skinWidth;
                     checkDirection = Vector2.up;
-                    checkDistance = size.y / (checkCount - 1);
+                    checkDistance = realSize.y / (checkCount - 1);
 				break;
 
 				case 2:
                     cDirection = Vector2.up;
-                    cDistance = size.y / 2+ skinWidth;
+                    cDistance = realSize.y / 2+ skinWidth;
                     checkDirection = Vector2.right;
-                    checkDistance = size.x / (checkCount - 1);
+                    checkDistance = realSize.x / (checkCount - 1);
 				break;
 
 				case 3:
                     cDirection = Vector2.down;
-                    cDistance = size.y / 2 + skinWidth;
+                    cDistance = realSize.y / 2 + skinWidth;
                     checkDirection = Vector2.right;
-                    checkDistance = size.x / (checkCount - 1);
+                    checkDistance = realSize.x / (checkCount - 1);
 				break;
 				}
 				cDirection = transform.TransformDirection(cDirection);
@@ -246,7 +246,7 @@ namespace Clock {
 				for (int lIndex = 0; lIndex < checkCount; lIndex++) {
 					foreach (RaycastHit2D info in Physics2D.LinecastAll(checkBegin, checkBegin + cDirection * cDistance, layerMask)) {
 						if (info.collider != null && !info.collider.isTrigger && info.collider.gameObject != gameObject) {
-							if (minDis == 0 || info.distance < minDis) {
+							if (info.distance < minDis) {
 								minDis = info.distance;
 								break;
 							}
@@ -427,7 +427,7 @@ namespace Clock {
 					
 					bool breakLoop = false;
 					
-					foreach (RaycastHit2D info in Physics2D.BoxCastAll(center_, realSize, angle, _motion.normalized, _motion.magnitude + skinWidth, layerMask))
+					foreach (RaycastHit2D info in Physics2D.BoxCastAll(center_ + resultMotion, realSize, angle, _motion.normalized, _motion.magnitude + skinWidth, layerMask))
 					{
 						if (info.collider != null && !info.collider.isTrigger) {
 							

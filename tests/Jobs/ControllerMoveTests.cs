@@ -55,8 +55,15 @@ namespace Clock.Tests.Jobs
             check.isEveryFrame = true;
             check.blockedEvent = new FsmEvent("BLOCKED");
             Add<NewController2dSimpleMove>(fsm, "BLOCKED").speed = speed;
+            // A half-size player facing left (scale -0.5, 0.5) lands and stops the same way.
+            var small = Player(-10, 3);
+            small.transform.localScale = new Vector3(-0.5f, 0.5f, 1);
+            Box(-6.5f, 1, 1, 2);
+            var smallFsm = Fsm(small);
+            Add<NewController2dSimpleMove>(smallFsm, "Walk").speed = speed;
             Step();
             fsm.SetState("Walk");
+            smallFsm.SetState("Walk");
             Step(10);
             float before = c.fallenSpeed;
             Step();
@@ -66,6 +73,8 @@ namespace Clock.Tests.Jobs
             Assert.True(c.isGrounded);
             Assert.Equal(0f, c.fallenSpeed);
             At(c, 0, 0.55f);
+            Assert.True(small.isGrounded);
+            At(small, -10, 0.3f);
             speed.Value = new Vector2(2, 0);
             Step(10);
             Assert.Equal(0.4f, c.transform.position.x, 4);
@@ -76,6 +85,8 @@ namespace Clock.Tests.Jobs
             Assert.True(check.isRightBlocked.Value);
             Assert.False(check.isLeftBlocked.Value);
             At(c, 2.45f, 0.55f);
+            Assert.Equal(CollisionFlags.Sides, small.collisionFlags & CollisionFlags.Sides);
+            At(small, -7.3f, 0.3f);
         }
         [Fact]
         public void MovePullsTheBoxOutOfOverlapsToSkinWidth()
@@ -88,6 +99,33 @@ namespace Clock.Tests.Jobs
             fsm.SetState("Move");
             At(c, -0.15f, 0.55f);
             Assert.Equal(CollisionFlags.None, c.collisionFlags);
+            // A line starting on a face (distance 0) is the nearest hit, though later lines meet a
+            // farther face.
+            EngineLoop.Clear();
+            c = Player(0, 0.55f);
+            Box(-0.5f, -0.3f, 1, 1.4f);
+            Box(-0.8f, 1.7f, 1, 2.6f);
+            fsm = Fsm(c);
+            Add<NewController2dMove>(fsm, "Move");
+            Step();
+            fsm.SetState("Move");
+            At(c, 0.55f, 0.55f);
+        }
+
+        [Fact]
+        public void WalkingWhileFallingMeetsALedgeAtTheHeightTheFallReaches()
+        {
+            // The box falls 0.5, past the top of a block 0.1 to its right, and moves 0.3 toward it.
+            var c = Player(0, 1.85f);
+            Box(1.6f, 0.65f, 2, 1.3f);
+            var fsm = Fsm(c);
+            var move = Add<NewController2dMove>(fsm, "Move");
+            move.isEveryFrame = false;
+            move.motion.Value = new Vector2(0.3f, -0.5f);
+            Step();
+            fsm.SetState("Move");
+            Assert.Equal(CollisionFlags.Sides, c.collisionFlags);
+            At(c, 0.05f, 1.35f);
         }
 
         [Fact]

@@ -8,8 +8,9 @@ namespace Clock.Tests.Jobs
 {
     public class OldControllerTests : SceneTest
     {
-        // The player as a scene holds it: body box, head and feet circles (radius 0.5, height 2).
-        static CharacterController2D Player(Vector2 at)
+        // The player as a scene holds it: body box, head and feet circles (radius 0.5, height 2),
+        // their centre lift above the object.
+        static CharacterController2D Player(Vector2 at, float lift = 0)
         {
             var go = new GameObject("Player");
             go.transform.position = at;
@@ -17,12 +18,14 @@ namespace Clock.Tests.Jobs
             var body = go.AddComponent<BoxCollider2D>();
             var head = go.AddComponent<CircleCollider2D>();
             var feet = go.AddComponent<CircleCollider2D>();
-            head.offset = new Vector2(0, 0.5f);
-            feet.offset = new Vector2(0, -0.5f);
+            body.offset = new Vector2(0, lift);
+            head.offset = new Vector2(0, 0.5f + lift);
+            feet.offset = new Vector2(0, -0.5f + lift);
             head.radius = feet.radius = 0.505f;
             var c = go.AddComponent<CharacterController2D>();
             c.radius = 0.5f;
             c.height = 2f;
+            c.offset = new Vector2(0, lift);
             foreach (var f in new[] { ("bodyColl", (Collider2D)body), ("headColl", head), ("feetColl", feet) })
                 typeof(CharacterController2D).GetField(f.Item1, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(c, f.Item2);
             return c;
@@ -60,6 +63,17 @@ namespace Clock.Tests.Jobs
             fsm.SetState("To");
             Step(5);
             Assert.True(to.Finished);
+        }
+
+        [Fact]
+        public void PivotAtTheFeetLandsAndDropsTheFallingSpeed()
+        {
+            Box(0, -1, 20, 1);
+            var c = Player(new Vector2(0, 1), 1f);
+            AddActionFsm<Controller2dSimpleMove>(c.gameObject, out PlayMakerFSM fsm).speed = 2f;
+            Step(40);
+            Assert.InRange(c.transform.position.y, -0.495f, -0.48f);
+            Assert.Equal(new Vector2(2, 0), c.velocity);
         }
 
         [Fact]
