@@ -210,9 +210,10 @@ namespace Clock {
 			}
 			else {
 				CounterPhase p = this.FindPrestorePhase(phaseName);
-				if(p != null) {
-					this.phases.Add(p);
+				if(p == null) {
+					return;
 				}
+				this.phases.Add(p);
 				
 				if(this.currentEffectGO != null) {
 					CounterEffect effect = this.currentEffectGO.GetComponent<CounterEffect>();

@@ -57,8 +57,10 @@ namespace Clock.Tests.Jobs
             Step();
             Assert.Equal(new Vector3(3, 1, 0), fx.transform.position);
 
-            // A new phase adds an active ring at 0; the pointer runs back and the old ring turns red.
+            // A new phase adds an active ring at 0 (an unknown one none); the pointer runs back and
+            // the old ring turns red.
             co.AddPhase("Q");
+            co.AddPhase("Unknown");
             Assert.Equal(2, dial.GetCounterCount());
             Assert.Equal(0f, dial.GetPercent());
             Step(17);

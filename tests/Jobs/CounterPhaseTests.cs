@@ -209,8 +209,10 @@ namespace Clock.Tests.Jobs
             Step();
             co.AddPhase("Q");
             co.AddPhase("Q");
+            co.topPhase.lastNormalizedTime = 0.5f;
             co.AddPhase("Unknown");
             Assert.Equal(2, co.phases.Count);
+            Assert.Equal(0.5f, co.topPhase.lastNormalizedTime);
             Assert.Equal("Q", co.topPhase.name);
             Assert.Equal(CounterPhase.StateType.Talk, co.topPhase.stateTypes[0]);
             Assert.Equal("hi", co.topPhase.talkContent[0]);
@@ -225,6 +227,7 @@ namespace Clock.Tests.Jobs
             Assert.Single(co.phases);
             Assert.Equal("P", co.topPhase.name);
             co.ClearPhase();
+            co.AddPhase("Unknown");
             Assert.Null(co.topPhase);
             Assert.False(co.canRewind);
         }
