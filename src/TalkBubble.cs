@@ -121,7 +121,7 @@ namespace Clock
         {
             get
             {
-                return GetComponent<SyncPosition>().target.gameObject;
+                return GetComponent<SyncPosition>().target != null ? GetComponent<SyncPosition>().target.gameObject : null;
             }
 
             set
@@ -216,9 +216,8 @@ namespace Clock
 
         private void    UpdateContent()
         {
-            // text.isActiveAndEnabled is read before the null check, so a missing Text throws
-            // instead of returning.
-            if ( !text.isActiveAndEnabled || this.text == null )
+            // A missing or inactive Text shows nothing.
+            if ( this.text == null || !text.isActiveAndEnabled )
             {
                 return;
             }
@@ -267,9 +266,9 @@ namespace Clock
 
             StringBuilder sb = new StringBuilder( content.Length );
             int renderCount = 0;
-            // Stops once renderCount reaches the tag-stripped length, so characters past that
-            // count are dropped.
-            for ( int i = 0; i < content.Length && renderCount < fixedText.Length; ++i )
+            // Stops once renderCount reaches the tag-stripped length, but not inside or before a
+            // tag, so closing tags after the last character are kept.
+            for ( int i = 0; i < content.Length && ( renderCount < fixedText.Length || tagIgnored || content[i] == '<' ); ++i )
             {
                 if ( content[i] == '<' )
                 {
@@ -345,6 +344,12 @@ namespace Clock
         /// </summary>
         private void     UpdateComponentLayout()
         {
+            // As in UpdateContent, a missing Text has nothing to lay out.
+            if ( this.text == null )
+            {
+                return;
+            }
+
             RectTransform panel = this.GetComponent<RectTransform>();
 
             Vector3 pos = panel.position;

@@ -80,7 +80,11 @@ namespace Clock
 
         protected void Start()
         {
-            talkBubble.content = string.Empty;
+            // A Talk called before Start keeps its text.
+            if (!isTalking)
+            {
+                talkBubble.content = string.Empty;
+            }
             talkBubble.shownPercent = 0.0f;
             talkBubble.alpha = 0.0f;
             talkBubble.size = size;
@@ -162,9 +166,12 @@ namespace Clock
                             {
                                 currentState = TalkState.Last;
                                 curTime = 0.0f;
-                                // Restores the closed mouth once the text is fully shown; the
-                                // extra part is restored only if it was animated this frame.
-                                characterRenderer.partList[characterRenderer.headIndex].sprite = normalHead;
+                                // Restores the closed mouth once the text is fully shown; the head
+                                // and the extra part are restored only if they were animated.
+                                if (normalHead != null && speakHead != null && characterRenderer != null && blinkPeriod != 0)
+                                {
+                                    characterRenderer.partList[characterRenderer.headIndex].sprite = normalHead;
+                                }
 
                                 if (changed)
                                 {
@@ -230,6 +237,20 @@ namespace Clock
 
         public void StopTalk()
         {
+            // Stopped while revealing, the head and the extra part get the closed mouth back as
+            // when the text is fully shown.
+            if (isTalking && currentState == TalkState.Showing && characterRenderer != null && blinkPeriod != 0)
+            {
+                if (normalHead != null && speakHead != null)
+                {
+                    characterRenderer.partList[characterRenderer.headIndex].sprite = normalHead;
+                }
+
+                if (extraNormalTex != null && extraSpeakTex != null && extraTexIndex >= 0 && extraTexIndex < characterRenderer.partList.Length)
+                {
+                    characterRenderer.partList[extraTexIndex].sprite = extraNormalTex;
+                }
+            }
             isTalking = false;
             talkBubble.alpha = 0.0f;
         }

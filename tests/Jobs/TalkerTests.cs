@@ -84,10 +84,33 @@ namespace Clock.Tests.Jobs
             Step(5);
             Assert.Equal("\u3000\u3000", talker.talkBubble.text.text);
             Assert.Equal(0.4f, talker.talkBubble.alpha, 3);
+            Step(8);
+            Assert.Same(Speak, Drawn(head));
             talker.StopTalk();
             Step(5);
             Assert.False(talker.isTalking);
             Assert.Equal(0f, talker.talkBubble.text.GetComponent<CanvasRenderer>().GetAlpha());
+            Assert.Same(Normal, Drawn(head));
+            // A bubble without its Text shows nothing.
+            talker.talkBubble.text = null;
+            Step();
+        }
+
+        [Fact]
+        public void TalkBeforeStartShowsAllItsMarkupAndAHeadWithoutTexturesKeepsItsSprite()
+        {
+            var hero = new GameObject("Hero");
+            var head = new GameObject("Head");
+            head.transform.parent = hero.transform;
+            head.AddComponent<SpriteRenderer>();
+            head.AddComponent<CharacterPartRenderer>().sprite = Normal;
+            hero.AddComponent<CharacterRenderer>().headIndex = 0;
+            var talker = hero.AddComponent<Talker>();
+            talker.Talk("<b>hi</b>");
+            Step(20);
+            Assert.Equal(Talker.TalkState.Last, talker.currentState);
+            Assert.Equal("<b>hi</b>", talker.talkBubble.text.text);
+            Assert.Same(Normal, Drawn(head.GetComponent<Renderer>()));
         }
     }
 }
