@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Clock
 {
 	[AddComponentMenu("Scripts/Object/Ladder")]
-	[RequireComponent(typeof(Collider2D))]
+	[RequireComponent(typeof(BoxCollider2D))]
 	public class Ladder : MonoBehaviour 
 	{
 		public enum LadderDirection

@@ -130,6 +130,12 @@ public class LadderTests : SceneTest
         ladder.GetComponent<Ladder>().canReachTop = false;
         Step();
         Assert.False(box.enabled);
+        // A ladder object with another collider gets the box it is measured by.
+        var round = new GameObject("Round");
+        round.AddComponent<CircleCollider2D>().isTrigger = true;
+        round.AddComponent<Ladder>();
+        Step();
+        Assert.NotNull(round.transform.Find("Top Area"));
     }
 
     static PlayMakerFSM DownFsm(GameObject player, GameObject top, float face, out FsmFloat faceVar)
