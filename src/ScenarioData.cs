@@ -44,8 +44,7 @@ namespace Clock
         }
 
         /// <summary>
-        /// bubbleSize and bubbleOffset are written into through their own SetValue rather than
-        /// replaced, so both must already be non-null when this runs.
+        /// bubbleSize and bubbleOffset are value copies, written into through their own SetValue.
         /// </summary>
         public void SetValue(NPCTalkStorage value)
         {
