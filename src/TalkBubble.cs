@@ -121,7 +121,8 @@ namespace Clock
         {
             get
             {
-                return GetComponent<SyncPosition>().target != null ? GetComponent<SyncPosition>().target.gameObject : null;
+                Transform target = GetComponent<SyncPosition>().target;
+                return target != null ? target.gameObject : null;
             }
 
             set
