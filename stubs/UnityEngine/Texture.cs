@@ -73,7 +73,7 @@ namespace UnityEngine
             get
             {
                 Vector2 size = rect.size / pixelsPerUnit;
-                return new Bounds((Vector3)(size / 2 - pivot / pixelsPerUnit), size);
+                return new Bounds(size / 2 - pivot / pixelsPerUnit, size);
             }
         }
 
