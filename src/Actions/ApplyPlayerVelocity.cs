@@ -17,7 +17,7 @@ namespace Clock.Actions
         public FsmVector2 velocity;
 
         /// <summary>
-        /// Has no effect in the shown code: the action has no OnEnter and moves the object on every
+        /// Has no effect: the action has no OnEnter and moves the object on every
         /// update regardless.
         /// </summary>
         public bool isEveryFrame = true;

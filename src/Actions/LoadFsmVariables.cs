@@ -9,7 +9,7 @@ namespace Clock.Actions
     public class LoadFsmVariables : FsmStateAction
     {
         /// <summary>
-        /// Defined but not referenced in the shown code; OnEnter finishes at once.
+        /// Defined but not referenced; OnEnter finishes at once.
         /// </summary>
         const string fileName = "SaveData.sav";
 
