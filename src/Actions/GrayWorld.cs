@@ -45,8 +45,7 @@ namespace Clock.Actions
 
             // The effect works in viewport coordinates, so the world-space start point is
             // projected through the camera first.
-            var s = camera.WorldToViewportPoint(startPosition.position);
-            targetEffect.center = s;
+            targetEffect.center = camera.WorldToViewportPoint(startPosition.position);
 
             targetEffect.scale = 0;
         }
