@@ -57,15 +57,15 @@ namespace Clock.Actions
 		void DoCheckAnimatorCurrentStateName()
 		{
 			GameObject go = Fsm.GetOwnerDefaultTarget(gameObject);
-			Animator a = null;
+			Animator animator = null;
 			// With no target or no Animator, intVariable keeps its previous value.
 			if (go != null)
 			{
-				a = go.GetComponent<Animator>();
+				animator = go.GetComponent<Animator>();
 			}
-			if (a != null)
+			if (animator != null)
 			{
-				AnimatorStateInfo stateInfo = a.GetCurrentAnimatorStateInfo(layerIndex.Value);
+				AnimatorStateInfo stateInfo = animator.GetCurrentAnimatorStateInfo(layerIndex.Value);
 				// compareTo and intResult are read by the same index, so intResult must be at
 				// least as long as compareTo.
 				for (int i = 0; i < compareTo.Length; ++i)
