@@ -37,10 +37,10 @@ namespace Clock.Actions
 			// failing.
 			if (target != null)
 			{
-				CounterObject so = target.GetComponent<CounterObject>();
-				if (so != null)
+				CounterObject counter = target.GetComponent<CounterObject>();
+				if (counter != null)
 				{
-					so.LinearChangeGrayIntensityTo(grayIntensity.Value, speed.Value);
+					counter.LinearChangeGrayIntensityTo(grayIntensity.Value, speed.Value);
 				}
 			}
 			Finish();
