@@ -88,41 +88,41 @@ namespace Clock.Actions
 
             // OverlapPointAll rather than a single-hit query, so another collider at the same
             // point cannot hide the target.
-            var colliderList = Physics2D.OverlapPointAll(top);
+            var topColliders = Physics2D.OverlapPointAll(top);
 
-            for (int i = 0; i != colliderList.Length; ++i)
+            for (int i = 0; i != topColliders.Length; ++i)
             {
-				if (colliderList[i].gameObject == target)
+				if (topColliders[i].gameObject == target)
 				{
 					top_result = true;
 					break;
 				}
 			}
 
-			Collider2D[] colliderList2 = Physics2D.OverlapPointAll(bottom);
-			for (int i = 0; i != colliderList2.Length; ++i)
+			Collider2D[] bottomColliders = Physics2D.OverlapPointAll(bottom);
+			for (int i = 0; i != bottomColliders.Length; ++i)
 			{
-				if (colliderList2[i].gameObject == target)
+				if (bottomColliders[i].gameObject == target)
 				{
 					bottom_result = true;
 					break;
 				}
 			}
 
-			Collider2D[] colliderList3 = Physics2D.OverlapPointAll(left);
-			for (int i = 0; i != colliderList3.Length; ++i)
+			Collider2D[] leftColliders = Physics2D.OverlapPointAll(left);
+			for (int i = 0; i != leftColliders.Length; ++i)
 			{
-				if (colliderList3[i].gameObject == target)
+				if (leftColliders[i].gameObject == target)
 				{
 					left_result = true;
 					break;
 				}
 			}
 
-			Collider2D[] colliderList4 = Physics2D.OverlapPointAll(right);
-			for (int i = 0; i != colliderList4.Length; ++i)
+			Collider2D[] rightColliders = Physics2D.OverlapPointAll(right);
+			for (int i = 0; i != rightColliders.Length; ++i)
 			{
-				if (colliderList4[i].gameObject == target)
+				if (rightColliders[i].gameObject == target)
 				{
 					right_result = true;
 					break;
