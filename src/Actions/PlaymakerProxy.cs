@@ -476,7 +476,7 @@ namespace Clock.Actions
             if (value.Value)
             {
                 // ~0 is -1 as an int, with all 32 bits set.
-                bitmask.Value = (int)~0;
+                bitmask.Value = ~0;
             }
             else
             {
