@@ -62,7 +62,7 @@ namespace Clock.Actions
             // Movement counts as possible when no side collision is reported and there is input,
             // or when input points toward a side that is not flagged as blocked. Zero input never
             // passes.
-            if ( ((int)cFlags & (int)CollisionFlags.Sides) == 0 && horiAxis.Value != 0f ||
+            if ( (cFlags & CollisionFlags.Sides) == 0 && horiAxis.Value != 0f ||
                 (horiAxis.Value > 0f && !isRightBlocked.Value || horiAxis.Value < 0f && !isLeftBlocked.Value) )
             {
                 Fsm.Event(validEvent);
