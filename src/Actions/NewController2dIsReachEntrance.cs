@@ -38,7 +38,7 @@ namespace Clock.Actions
 
         public override void OnEnter()
         {
-            this.DoRotateMotionToEntrance();
+            this.DoCheckReachEntrance();
 
             if (!this.isEveryFrame)
             {
@@ -48,10 +48,10 @@ namespace Clock.Actions
 
         public override void OnUpdate()
         {
-            this.DoRotateMotionToEntrance();
+            this.DoCheckReachEntrance();
         }
 
-        private void DoRotateMotionToEntrance()
+        private void DoCheckReachEntrance()
         {
             var go = Fsm.GetOwnerDefaultTarget(gameObject);
             var c = go.GetComponent<CharacterController2DNew>();
