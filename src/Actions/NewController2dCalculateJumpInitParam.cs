@@ -45,7 +45,7 @@ namespace Clock.Actions
 
 		public override void OnEnter()
 		{
-			// The square root below needs disp squared to be at least 2h/g, and this check only
+			// The square root below needs restTime squared to be at least 2h/g, and this check only
 			// roughly screens inputs that fail that.
 			if (height.Value < 0 || time.Value < 0 || Mathf.Pow(time.Value, 2f) < 0.8f*height.Value)
 			{
@@ -62,13 +62,13 @@ namespace Clock.Actions
 			// the rise.
 			float t0 = Mathf.Sqrt(2*height.Value/(g));
 
-			float disp = time.Value-t0;
+			float restTime = time.Value-t0;
 			
-			float jumpSpeedY = g*(disp-Mathf.Sqrt(disp*disp-2*height.Value/g));
+			float jumpSpeedY = g*(restTime-Mathf.Sqrt(restTime*restTime-2*height.Value/g));
 
 			float risingT = jumpSpeedY/g;
 
-			float fallingT = disp-risingT;
+			float fallingT = restTime-risingT;
 
 			float jumpSpeedX = Mathf.Sign(motion.Value.x)*Mathf.Max(Mathf.Abs(motion.Value.x), maxMoveSpeed.Value);
 
