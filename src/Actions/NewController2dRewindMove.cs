@@ -33,8 +33,7 @@ namespace Clock.Actions
         {
             var c = Fsm.GetOwnerDefaultTarget(gameObject).GetComponent<CharacterController2DNew>();
             // Repeats every frame until RewindMove reports true, then fires the event once.
-            bool ret = c.RewindMove();
-            if (ret)
+            if (c.RewindMove())
             {
                 Fsm.Event(finishEvent);
                 Finish();
