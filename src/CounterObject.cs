@@ -253,7 +253,7 @@ namespace Clock {
 		
 		public void CreateArrowEffect() {
 			if(this.arrowPrefab != null && this.currentArrowGO == null) {
-				this.currentArrowGO = Instantiate(this.arrowPrefab) as GameObject;
+				this.currentArrowGO = Instantiate(this.arrowPrefab);
 				
 				this.currentArrowGO.name = this.gameObject.name + "'s Arrow Effect";
 				this.currentArrowGO.transform.position = this.transform.position + this.effectOffset;
@@ -272,7 +272,7 @@ namespace Clock {
 		
 		public void CreateCounterEffect(float showTime = 0.3f) {
 			if(this.effectPrefab != null && this.currentEffectGO == null) {
-				this.currentEffectGO = Instantiate(this.effectPrefab) as GameObject;
+				this.currentEffectGO = Instantiate(this.effectPrefab);
 				
 				this.currentEffectGO.transform.position = this.transform.position + this.effectOffset;
 				this.currentEffectGO.transform.localRotation = Quaternion.identity;

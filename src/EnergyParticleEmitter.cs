@@ -68,7 +68,7 @@ namespace Clock
 					
 					if (particlePrefab != null)
 					{
-						GameObject newParticle = (GameObject)Instantiate(particlePrefab);
+						GameObject newParticle = Instantiate(particlePrefab);
 						newParticle.hideFlags = HideFlags.HideInHierarchy | HideFlags.HideInInspector;
 						
 						EnergyParticleObject particleObject = newParticle.GetComponent<EnergyParticleObject>();
@@ -123,7 +123,7 @@ namespace Clock
 					
 					if (particlePrefab != null)
 					{
-						GameObject newParticle = (GameObject)Instantiate(particlePrefab);
+						GameObject newParticle = Instantiate(particlePrefab);
 						newParticle.hideFlags = HideFlags.HideInHierarchy | HideFlags.HideInInspector;
 						
 						EnergyParticleObject particleObject = newParticle.GetComponent<EnergyParticleObject>();
