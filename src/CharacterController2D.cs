@@ -312,8 +312,8 @@ namespace Clock {
 			Vector2 normal = hitInfo.point - hitInfo.centroid;
 			float localY = transform.InverseTransformPoint(hitInfo.point).y - offset.y;
 			
-			float targetX = Mathf.Atan(normal.x / normal.y);
-			float fixedY = -(height / 2 - radius + Mathf.Cos(targetX) * feetColl.radius + skinWidth * 0.5f);
+			float slope = Mathf.Atan(normal.x / normal.y);
+			float fixedY = -(height / 2 - radius + Mathf.Cos(slope) * feetColl.radius + skinWidth * 0.5f);
 			
 			return (localY - fixedY);
 		}
@@ -370,18 +370,18 @@ namespace Clock {
 				
 				// Atan(x/y) of the normal gives the surface tilt in radians: 0 is flat, and it
 				// goes toward ±π/2 as the surface turns into a wall.
-				float targetX = Mathf.Atan(contact.normal.x / contact.normal.y);
+				float slope = Mathf.Atan(contact.normal.x / contact.normal.y);
 				
 				// Feet contacts only count when they lie below the bottom of the box; the box
 				// covers height - 2*radius, centred on offset.
 				if (contact.otherCollider == feetColl && localPosition.y < -(height / 2 - radius))
 				{
-					if (Mathf.Abs(targetX) > Mathf.Abs(groundSlope))
+					if (Mathf.Abs(slope) > Mathf.Abs(groundSlope))
 					{
-						groundSlope = targetX;
+						groundSlope = slope;
 					}
 					
-					if (Mathf.Abs(targetX) <= slopeLimit * Mathf.Deg2Rad)
+					if (Mathf.Abs(slope) <= slopeLimit * Mathf.Deg2Rad)
 					{
 						result.flags |= CollisionFlags.Below;
 						
@@ -392,7 +392,7 @@ namespace Clock {
 						
 						// The sign of a steep feet contact picks the side; head contacts use the
 						// opposite mapping because their normals point downward.
-						if (targetX > 0f)
+						if (slope > 0f)
 						{
 							result.sideDirection = CollisionFlagSidesDirection.Left;
 						}else
@@ -404,14 +404,14 @@ namespace Clock {
 				
 				if (contact.otherCollider == headColl && localPosition.y > (height / 2 - radius))
 				{
-					if (Mathf.Abs(targetX) <= slopeLimit * Mathf.Deg2Rad)
+					if (Mathf.Abs(slope) <= slopeLimit * Mathf.Deg2Rad)
 					{
 						result.flags |= CollisionFlags.Above;
 					}else
 					{
 						result.flags |= CollisionFlags.Sides;
 						
-						if (targetX > 0f)
+						if (slope > 0f)
 						{
 							result.sideDirection = CollisionFlagSidesDirection.Right;
 						}else
