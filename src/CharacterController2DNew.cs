@@ -585,9 +585,7 @@ namespace Clock {
 					return true;
 				}
 				
-				Vector3 x = positionRecordList[positionRecordList.Count - 1] - transform.position;
-				
-				transform.Translate(x);
+				transform.Translate(positionRecordList[positionRecordList.Count - 1] - transform.position);
 				
 				positionRecordList.RemoveAt(positionRecordList.Count - 1);
 			}
