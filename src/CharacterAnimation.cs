@@ -39,10 +39,10 @@ namespace Clock
         /// </summary>
         private Vector2 AnimEvaluate(int animIndex, float time)
         {
-            var curve = animXCurves[animIndex];
-            var curve1 = animYCurves[animIndex];
+            var xCurve = animXCurves[animIndex];
+            var yCurve = animYCurves[animIndex];
             
-            return new Vector2(curve.Evaluate(time), curve1.Evaluate(time));
+            return new Vector2(xCurve.Evaluate(time), yCurve.Evaluate(time));
         }
 
         /// <summary>
@@ -50,16 +50,16 @@ namespace Clock
         /// </summary>
         private Vector2 AnimEvaluatePeriod(int animIndex, float time)
         {
-            var curve = animXCurves[animIndex];
-            var curve1 = animYCurves[animIndex];
+            var xCurve = animXCurves[animIndex];
+            var yCurve = animYCurves[animIndex];
             // The period is the time of the x curve's last key; the y curve is assumed to share
             // it.
-            float period = curve[curve.length - 1].time;
+            float period = xCurve[xCurve.length - 1].time;
             // Wraps time into 0 to period: with period 2, time 5 becomes 1, and time -0.5 becomes
             // 1.5. An exact negative multiple such as -2 maps to 2, the end.
             time = time - (int)(time / period) * period + (time < 0 ? period : 0.0f);
            
-            return new Vector2(curve.Evaluate(time), curve1.Evaluate(time));
+            return new Vector2(xCurve.Evaluate(time), yCurve.Evaluate(time));
                 
         }
 
@@ -182,12 +182,12 @@ namespace Clock
                 return Vector2.zero;
             }
 
-            var curve = animXCurves[animIndex];
-            var curve1 = animYCurves[animIndex];
-            float period = curve[curve.length - 1].time;
-            var value1 = new Vector2(curve.Evaluate(0.0f), curve1.Evaluate(0.0f));
+            var xCurve = animXCurves[animIndex];
+            var yCurve = animYCurves[animIndex];
+            float period = xCurve[xCurve.length - 1].time;
+            var value1 = new Vector2(xCurve.Evaluate(0.0f), yCurve.Evaluate(0.0f));
             time = time - (int)(time / period) * period + (time < 0 ? period : 0.0f);
-            var value2 = new Vector2(curve.Evaluate(time), curve1.Evaluate(time));
+            var value2 = new Vector2(xCurve.Evaluate(time), yCurve.Evaluate(time));
             
 
             return value2 - value1;
