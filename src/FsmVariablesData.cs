@@ -59,37 +59,37 @@ namespace Clock
 
             foreach (HutongGames.PlayMaker.FsmBool boolVariable in this.boolVariables)
             {
-                HutongGames.PlayMaker.FsmBool @fsmBool = variables.FindFsmBool(boolVariable.Name);
-                if (@fsmBool != null)
+                HutongGames.PlayMaker.FsmBool fsmBool = variables.FindFsmBool(boolVariable.Name);
+                if (fsmBool != null)
                 {
-                    @fsmBool.Value = boolVariable.Value;
+                    fsmBool.Value = boolVariable.Value;
                 }
             }
 
             foreach (HutongGames.PlayMaker.FsmInt intVariable in this.intVariables)
             {
-                HutongGames.PlayMaker.FsmInt @fsmInt = variables.FindFsmInt(intVariable.Name);
-                if (@fsmInt != null)
+                HutongGames.PlayMaker.FsmInt fsmInt = variables.FindFsmInt(intVariable.Name);
+                if (fsmInt != null)
                 {
-                    @fsmInt.Value = intVariable.Value;
+                    fsmInt.Value = intVariable.Value;
                 }
             }
 
             foreach (HutongGames.PlayMaker.FsmFloat floatVariable in this.floatVariables)
             {
-                HutongGames.PlayMaker.FsmFloat @fsmFloat = variables.FindFsmFloat(floatVariable.Name);
-                if (@fsmFloat != null)
+                HutongGames.PlayMaker.FsmFloat fsmFloat = variables.FindFsmFloat(floatVariable.Name);
+                if (fsmFloat != null)
                 {
-                    @fsmFloat.Value = floatVariable.Value;
+                    fsmFloat.Value = floatVariable.Value;
                 }
             }
 
             foreach (HutongGames.PlayMaker.FsmString stringVariable in this.stringVariables)
             {
-                HutongGames.PlayMaker.FsmString @fsmString = variables.FindFsmString(stringVariable.Name);
-                if (@fsmString != null)
+                HutongGames.PlayMaker.FsmString fsmString = variables.FindFsmString(stringVariable.Name);
+                if (fsmString != null)
                 {
-                    @fsmString.Value = stringVariable.Value;
+                    fsmString.Value = stringVariable.Value;
                 }
             }
         }
