@@ -157,8 +157,7 @@ namespace Clock {
 			spriteRenderer.sprite = this.counterSprite;
 			spriteRenderer.sortingLayerName = "UI";
 			
-			Color color = isActive ? this.activateColor : this.deactivateColor;
-			spriteRenderer.color = color;
+			spriteRenderer.color = isActive ? this.activateColor : this.deactivateColor;
 			spriteRenderer.material = this.counterMaterial;
 			
 			CircleEffect circleEffect = counterGO.GetComponent<CircleEffect>();
