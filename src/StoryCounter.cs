@@ -268,8 +268,6 @@ namespace Clock
 		public float GetStatePeriodByFSMStateName(string name)
 		{
 			// Current States
-			int index = -1;
-			
 			for (int i = 0; i < this.stateNames.Length; i++)
 			{
 				if (this.stateNames[i] == name)
@@ -306,8 +304,6 @@ namespace Clock
 		public float GetStatePeriodPercentByFSMStateName(string name)
 		{
 			// Current States
-			int index = -1;
-			
 			for (int i = 0; i < this.stateNames.Length; i++)
 			{
 				if (this.stateNames[i] == name)
