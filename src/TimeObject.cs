@@ -8,7 +8,6 @@ namespace Clock
     {
         void Start()
         {
-            var sceneObj = GetComponent<SceneObject>();
             //gray mode
             if (Helper.FindGlobalFsmInt("Time Recover", 0) == 0)
             {
