@@ -11,17 +11,17 @@ namespace Clock
             //gray mode
             if (Helper.FindGlobalFsmInt("Time Recover", 0) == 0)
             {
-                foreach (var sceneObj2 in GetComponentsInChildren<SceneObject>())
+                foreach (var sceneObj in GetComponentsInChildren<SceneObject>())
                 {
-                    sceneObj2.InstantChangeGrayIntensityTo(1);
+                    sceneObj.InstantChangeGrayIntensityTo(1);
                 }
             }
             //recover mode
             else
             {
-                foreach (var sceneObj2 in GetComponentsInChildren<SceneObject>())
+                foreach (var sceneObj in GetComponentsInChildren<SceneObject>())
                 {
-                    sceneObj2.InstantChangeGrayIntensityTo(0);
+                    sceneObj.InstantChangeGrayIntensityTo(0);
                 }
             }
         }
