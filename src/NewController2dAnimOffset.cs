@@ -59,21 +59,21 @@ namespace Clock
                 }
             }
 
-            foreach (var curClip in animator.GetNextAnimatorClipInfo(layerIndex.Value))
+            foreach (var nextClip in animator.GetNextAnimatorClipInfo(layerIndex.Value))
             {
                 if (restWeight <= 0) break;
-                string controlNodeName = anim.GetControlNodeName(curClip.clip);
+                string controlNodeName = anim.GetControlNodeName(nextClip.clip);
                 if (!string.IsNullOrEmpty(controlNodeName))
                 {
                     if (offsets.ContainsKey(controlNodeName))
                     {
-                        offsets[controlNodeName] += anim.GetControlNodeOffset(curClip.clip) * curClip.weight;
-                        restWeight -= curClip.weight;
+                        offsets[controlNodeName] += anim.GetControlNodeOffset(nextClip.clip) * nextClip.weight;
+                        restWeight -= nextClip.weight;
                     }
                     else
                     {
-                        offsets[controlNodeName] = anim.GetControlNodeOffset(curClip.clip) * curClip.weight;
-                        restWeight -= curClip.weight;
+                        offsets[controlNodeName] = anim.GetControlNodeOffset(nextClip.clip) * nextClip.weight;
+                        restWeight -= nextClip.weight;
                     }
                 }
             }
