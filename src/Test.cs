@@ -18,7 +18,6 @@ public class Test : MonoBehaviour
 	{
 		SpriteRenderer rend = GetComponent<SpriteRenderer>();
 		// Sets an opaque grey each frame, including in the editor; value should stay in 0..1.
-		Color color = new Color( value, value , value);
-		rend.color = color;
+		rend.color = new Color( value, value , value);
 	}
 }
