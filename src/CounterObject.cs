@@ -124,7 +124,7 @@ namespace Clock {
 			}
 			
 			AnimatorStateInfo currentStateInfo = animator.GetCurrentAnimatorStateInfo(this.topPhase.animatorLayerIndexs[curentStateIndex]);
-			AnimatorStateInfo nextStateInfo = animator.GetNextAnimatorStateInfo(this.topPhase.animatorLayerIndexs[curentStateIndex]);;
+			AnimatorStateInfo nextStateInfo = animator.GetNextAnimatorStateInfo(this.topPhase.animatorLayerIndexs[curentStateIndex]);
 			
 			AnimatorStateInfo stateInfo = currentStateInfo;
 			if(nextStateInfo.IsName(this.topPhase.animatorStateNames[curentStateIndex])) {
